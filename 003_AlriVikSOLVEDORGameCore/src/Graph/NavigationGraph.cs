@@ -1,0 +1,19 @@
+using QuickGraph;
+using Microsoft.Xna.Framework;
+using AlriVik.SOLVEDOR.GameCore.NPC;
+using AlriVik.SOLVEDOR.Graphics;
+
+namespace AlriVik.SOLVEDOR.GameCore.Graph
+{
+    /// <summary>
+    /// NavigationGraph is a graph representing the world of the game.
+    /// </summary>
+    internal class NavigationGraph : UndirectedGraph<NavGraphNode, NavGraphEdge>
+    {
+        #region Constructors
+        public NavigationGraph()
+        {
+        }
+        #endregion
+    }
+}

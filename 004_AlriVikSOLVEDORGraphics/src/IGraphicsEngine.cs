@@ -1,0 +1,15 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+
+namespace AlriVik.SOLVEDOR.Graphics
+{
+    /// <summary>
+    /// Per-frame contract: Update advances state, Draw renders it.
+    /// </summary>
+    public interface IGraphicsEngine
+    {
+        void Update(GameTime gameTime);
+        void Draw(GameTime gameTime);
+    }
+}

@@ -1,0 +1,46 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace AlriVik.SOLVEDOR.Graphics.TexGen
+{
+    /// <summary>
+    /// Placeholder surface for the rotating turret tile: a single brown texel, so any texture
+    /// coordinates sample the same colour.
+    /// </summary>
+    class RotatingTurret : IProceduralTexture
+    {
+        readonly GraphicsDevice graphicsDevice;
+        readonly Texture2D texture;
+        static RotatingTurret staticInstance;
+
+        private RotatingTurret(GraphicsDevice graphicsDevice)
+        {
+            this.graphicsDevice = graphicsDevice;
+            this.texture = new Texture2D(graphicsDevice, 1, 1);
+            texture.SetData(new Color[] { Color.Brown });
+    	}
+
+        public override Texture2D GetTexture()
+        {
+            return texture;
+        }
+
+        public override PrefferedBounds GetPreferredBounds()
+        {
+            return new PrefferedBounds(0, 0, 0, 0, 0, 0, 0, 0);
+        }
+
+        
+        /// <summary>
+        /// Lazily creates one shared instance; later calls ignore the device passed in and return
+        /// the texture built on the first device.
+        /// </summary>
+        public static IProceduralTexture GetInstance(GraphicsDevice g)
+        {
+            if (staticInstance == null)
+                staticInstance = new RotatingTurret(g);
+
+            return staticInstance;
+        }
+	}
+}

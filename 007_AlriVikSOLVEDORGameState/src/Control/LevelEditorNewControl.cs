@@ -1,0 +1,20 @@
+using Microsoft.Xna.Framework;
+using AlriVik.SOLVEDOR.GameState.Model;
+using AlriVik.SOLVEDOR.GameState.View;
+using AlriVik.SOLVEDOR.GameState.View.HUD;
+using AlriVik.SOLVEDOR.Graphics;
+
+namespace AlriVik.SOLVEDOR.GameState.Control
+{
+    /// <summary>
+    /// Uses only the generic menu keys: arrows to move, Enter or Space to choose.
+    /// </summary>
+    internal class LevelEditorNewControl : MenuControlBase<LevelEditorNewScreen>
+    {
+        public LevelEditorNewControl(IControlFacade facade, Model.LevelEditorNewScreen model)
+            : base(facade, model)
+        {
+
+        }
+    }
+}
