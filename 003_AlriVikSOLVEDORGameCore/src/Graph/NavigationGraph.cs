@@ -1,4 +1,4 @@
-using QuickGraph;
+using QuikGraph;
 using Microsoft.Xna.Framework;
 using AlriVik.SOLVEDOR.GameCore.NPC;
 using AlriVik.SOLVEDOR.Graphics;
