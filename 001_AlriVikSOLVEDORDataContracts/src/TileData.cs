@@ -7,7 +7,8 @@ namespace AlriVik.SOLVEDOR.DataContracts
     public enum TileShape
     {
         Cube,
-        Ramp
+        Ramp,
+        Slab
     }
 
     public enum TileTexture

@@ -1,5 +1,4 @@
 using AlriVik.SOLVEDOR.Framework;
-using AlriVik.SOLVEDOR.Graphics;
 using Microsoft.Xna.Framework;
 
 namespace AlriVik.SOLVEDOR.GameCore

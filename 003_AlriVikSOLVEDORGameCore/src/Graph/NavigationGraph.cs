@@ -1,7 +1,6 @@
 using QuikGraph;
 using Microsoft.Xna.Framework;
 using AlriVik.SOLVEDOR.GameCore.NPC;
-using AlriVik.SOLVEDOR.Graphics;
 
 namespace AlriVik.SOLVEDOR.GameCore.Graph
 {

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using AlriVik.SOLVEDOR.Graphics;
 using AlriVik.SOLVEDOR.Framework;
 using AlriVik.SOLVEDOR.Physics;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using AlriVik.SOLVEDOR.Framework;
-using AlriVik.SOLVEDOR.Graphics;
 using AlriVik.SOLVEDOR.GameCore.Internal;
 using AlriVik.SOLVEDOR.Physics;
 using Microsoft.Xna.Framework;

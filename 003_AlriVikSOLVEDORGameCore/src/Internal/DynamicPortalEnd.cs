@@ -16,6 +16,11 @@ namespace AlriVik.SOLVEDOR.GameCore.Internal
             this.portalEnd = portalEnd;
         }
 
+        public bool Placed
+        {
+            get { return this.portalEnd != null; }
+        }
+
         public Matrix Transformation
         {
             get { return this.portalEnd.Transformation; }

@@ -95,10 +95,10 @@ namespace AlriVik.SOLVEDOR.GameCore.Internal
 
         public IEnumerable<ITile> Cubes
         {
-            // Slab tiles with the LavaBall texture are left out here; the constructor represents
+            // Slab tiles with the Lava texture are left out here; the constructor represents
             // lava tiles as the spheres in lavaBalls. Each enumeration wraps the tiles in new Tile
             // objects.
-            get { return levelData.Tiles.Where((p) => p.Shape != TileShape.Slab || p.Texture != TileTexture.LavaBall).Select((p) => new Tile(p)); }
+            get { return levelData.Tiles.Where((p) => p.Shape != TileShape.Slab || p.Texture != TileTexture.Lava).Select((p) => new Tile(p)); }
         }
 
         public IEnumerable<IGravityButton> GravityButtons
@@ -213,6 +213,7 @@ namespace AlriVik.SOLVEDOR.GameCore.Internal
             // Characters are keyed by their physics sphere so that zone, ray and bullet callbacks
             // can resolve a sphere back to its Character.
             this.characters.Add(player.Ellipsoid, player);
+            this.player.Ellipsoid.Portaled += p => RaisePortaled(this.player);
             this.endZone = physics.AddZone(levelData.EndZone);
             this.endZone.EllipsoidEntered += EndZone_EllipsoidEntered;
 
@@ -260,6 +261,7 @@ namespace AlriVik.SOLVEDOR.GameCore.Internal
                         this, b.Translation, q,
                         normal,
                         rotation,
+                        b.Action,
                         buttonTriangle1, buttonTriangle2));
                 }
             }
@@ -281,10 +283,10 @@ namespace AlriVik.SOLVEDOR.GameCore.Internal
                // The fixed seed gives the lava ball jitter the same values on every load of the
                // level.
                Random random = new Random(1);
-               // Every LavaBall-textured tile, whatever its shape, is turned into a 2x2x2 grid of
+               // Every Lava-textured tile, whatever its shape, is turned into a 2x2x2 grid of
                // 8 spheres. Translation is treated as the tile center, since subtracting half of
                // Size gives the minimum corner. Only Size.X is used for all three axes.
-               foreach (TileData d in (from p in levelData.Tiles where p.Texture == TileTexture.LavaBall select p))
+               foreach (TileData d in (from p in levelData.Tiles where p.Texture == TileTexture.Lava select p))
                {
                    const int density = 2;
                    float r = TileData.Size.X / density;
@@ -334,14 +336,14 @@ namespace AlriVik.SOLVEDOR.GameCore.Internal
         {
             var iPortal = physics.AddPortal(t1, t2, 10, 10, flipGravity);
             StaticPortal portal = new StaticPortal(physics, iPortal, new StaticPortalEnd(iPortal.PortalEnd1), new StaticPortalEnd(iPortal.PortalEnd2));
-            // The color cycles by how many static portals exist now, so the seventh gets Default
+            // The color cycles by how many static portals exist now, so the seventh gets Red
             // again. Removals lower the count, so colors can repeat among live portals. The
             // dynamic portal's StaticPortal also counts.
             portal.Color = new DataContracts.StaticPortalData.StaticPortalColor[]
             {
-                DataContracts.StaticPortalData.StaticPortalColor.Default,
-                DataContracts.StaticPortalData.StaticPortalColor.Orange,
-                DataContracts.StaticPortalData.StaticPortalColor.LightBlue,
+                DataContracts.StaticPortalData.StaticPortalColor.Red,
+                DataContracts.StaticPortalData.StaticPortalColor.Indigo,
+                DataContracts.StaticPortalData.StaticPortalColor.Blue,
                 DataContracts.StaticPortalData.StaticPortalColor.Green,
                 DataContracts.StaticPortalData.StaticPortalColor.Pink,
                 DataContracts.StaticPortalData.StaticPortalColor.Yellow

@@ -1,6 +1,5 @@
 using System;
 using AlriVik.SOLVEDOR.Framework;
-using AlriVik.SOLVEDOR.Graphics;
 using AlriVik.SOLVEDOR.Physics;
 using AlriVik.SOLVEDOR.DataContracts;
 using Microsoft.Xna.Framework;
@@ -23,6 +22,7 @@ namespace AlriVik.SOLVEDOR.GameCore.Internal
 		private readonly Vector3 up;
 
 		private readonly Quaternion rotation;
+		private readonly ButtonAction action;
 
 		private readonly IPhysicsTriangle triangle1;
 		private readonly IPhysicsTriangle triangle2;
@@ -43,6 +43,11 @@ namespace AlriVik.SOLVEDOR.GameCore.Internal
 		{
 			get { return rotation; }
 		}
+
+		public ButtonAction Action
+		{
+			get { return action; }
+		}
 		#endregion
 
 
@@ -55,15 +60,17 @@ namespace AlriVik.SOLVEDOR.GameCore.Internal
 		/// <param name="surface">The surface of the button.</param>
 		/// <param name="up">The vector representing the normal of the button.</param>
 		/// <param name="rotation">The rotation applied to the world when pressed.</param>
+		/// <param name="action">The action of the button's data.</param>
 		/// <param name="triangle1">The first triangle of the surface.</param>
 		/// <param name="triangle2">The second triangle of the surface.</param>
-		public GravityButton(GameEngine gameEngine, IntVector3 translation, Quad surface, Vector3 up, Quaternion rotation, IPhysicsTriangle triangle1, IPhysicsTriangle triangle2)
+		public GravityButton(GameEngine gameEngine, IntVector3 translation, Quad surface, Vector3 up, Quaternion rotation, ButtonAction action, IPhysicsTriangle triangle1, IPhysicsTriangle triangle2)
 		{
 			this.gameEngine = gameEngine;
 			this.translation = translation;
 			this.surface = surface;
 			this.up = up;
 			this.rotation = rotation;
+			this.action = action;
 			this.triangle1 = triangle1;
 			this.triangle2 = triangle2;
 			// Both triangles of the quad share one handler, so a press on either half counts the

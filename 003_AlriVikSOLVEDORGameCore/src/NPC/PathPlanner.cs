@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using AlriVik.SOLVEDOR.GameCore.Graph;
+using QuikGraph;
+using QuikGraph.Algorithms;
 
 namespace AlriVik.SOLVEDOR.GameCore.NPC
 {
@@ -168,6 +170,31 @@ namespace AlriVik.SOLVEDOR.GameCore.NPC
             }
         }
         return nearestNode;
+    }
+
+    /// <summary>
+    /// The shortest route, by NodeDistance, from the node nearest from to the node nearest to,
+    /// each edge pointing along the route; null when there is no route
+    /// </summary>
+    public IEnumerable<NavGraphEdge> GetPath(Vector3 from, Vector3 to)
+    {
+        NavGraphNode start = GetNearestNode(from);
+        NavGraphNode goal = GetNearestNode(to);
+        IEnumerable<NavGraphEdge> edges;
+        if (start == null || goal == null || !navGraph.ShortestPathsDijkstra(NodeDistance, start)(goal, out edges))
+        {
+            return null;
+        }
+
+        // The graph is undirected, so an edge may be stored the other way round.
+        List<NavGraphEdge> path = new List<NavGraphEdge>();
+        NavGraphNode current = start;
+        foreach (NavGraphEdge e in edges)
+        {
+            path.Add(e.Source == current ? e : new NavGraphEdge(current, e.Source));
+            current = path[path.Count - 1].Target;
+        }
+        return path;
     }
 
     /// <summary>

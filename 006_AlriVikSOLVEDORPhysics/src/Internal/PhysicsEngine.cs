@@ -563,6 +563,7 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
                     // other end's crossing test in this call sees no movement and does not send it
                     // back.
                     sphere.SavePrevCenter();
+                    sphere.FirePortaled(portal);
                     return true;
                 }
             }

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using AlriVik.SOLVEDOR.GameCore.Graph;
-using AlriVik.SOLVEDOR.Graphics;
 
 namespace AlriVik.SOLVEDOR.GameCore.NPC.Spider
 {

@@ -13,11 +13,11 @@ namespace AlriVik.SOLVEDOR.GameCore.NPC.Spider
         { }
 
         /// <summary>
-        /// Only nodes on standard-textured tiles are kept, in addition to the base planner's rules.
+        /// Only nodes on metal tiles are kept, in addition to the base planner's rules.
         /// </summary>
         protected override bool IsValidNode(NavGraphNode node)
         {
-            return node.Tile.TileType == TileTexture.StandardTexture
+            return node.Tile.TileType == TileTexture.Metal
                    && base.IsValidNode(node);
         }
 
