@@ -20,7 +20,9 @@ namespace AlriVik.SOLVEDOR.DataContracts
         Lava,
         Rubber,
         SixSidedTurret,
-        RotatingTurret
+        RotatingTurret,
+        None,
+        MoveMarker
     }
 
     public sealed class TileData

@@ -114,7 +114,7 @@ namespace AlriVik.SOLVEDOR.Graphics
             if (goalVertices == null)
             {
                 goalVertices = new VertexBuffer(device, typeof(VertexPositionColor), bunches.Length, BufferUsage.WriteOnly);
-                goalIndices = new IndexBuffer(device, typeof(short), shorts.Length, BufferUsage.WriteOnly);
+                goalIndices = new IndexBuffer(device, IndexElementSize.SixteenBits, shorts.Length, BufferUsage.WriteOnly);
             }
 
 

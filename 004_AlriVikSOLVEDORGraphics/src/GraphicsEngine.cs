@@ -10,8 +10,6 @@ using AlriVik.SOLVEDOR.DataContracts;
 using AlriVik.SOLVEDOR.Graphics.ModelGen;
 using AlriVik.SOLVEDOR.Framework.Graphics;
 using AlriVik.SOLVEDOR.Framework;
-using GameCore;
-using AlriVik.SOLVEDOR.GameLogic;
 
 namespace AlriVik.SOLVEDOR.Graphics
 {
@@ -341,11 +339,11 @@ namespace AlriVik.SOLVEDOR.Graphics
                     if (portal.PortalEnd1.Placed)
                     {
                         if (!portal.PortalEnd2.Placed)
-                            PortalRender.DrawUnmatchedPortal(device, effect, pass, portal.PortalEnd1, DynamicPortalColorColor.GetColor(DynamicPortalColor.Blue));
+                            PortalRender.DrawUnmatchedPortal(device, effect, pass, portal.PortalEnd1, DynamicPortalColorColor.GetColor(DynamicPortalColor.Black));
                     }
                     else if (portal.PortalEnd2.Placed)
                     {
-                        PortalRender.DrawUnmatchedPortal(device, effect, pass, portal.PortalEnd2, DynamicPortalColorColor.GetColor(DynamicPortalColor.Orange));
+                        PortalRender.DrawUnmatchedPortal(device, effect, pass, portal.PortalEnd2, DynamicPortalColorColor.GetColor(DynamicPortalColor.White));
                     }
                 }
 
@@ -524,7 +522,7 @@ namespace AlriVik.SOLVEDOR.Graphics
                 set.vertexBuffer.SetData(vertPair);
 
                 var indPair = allInds[pair.Key].ToArray();
-                set.indexBuffer = new IndexBuffer(device, typeof(short), indPair.Length, BufferUsage.WriteOnly);
+                set.indexBuffer = new IndexBuffer(device, IndexElementSize.SixteenBits, indPair.Length, BufferUsage.WriteOnly);
                 set.indexBuffer.SetData(indPair);
 
                 set.type = allCubeTypes[pair.Key];

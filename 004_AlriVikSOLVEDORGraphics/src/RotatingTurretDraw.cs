@@ -111,7 +111,7 @@ namespace AlriVik.SOLVEDOR.Graphics
                 verts.AddRange(m.verts);
             }
             vbo = new VertexBuffer(device, typeof(VertexPositionColorNormal), verts.Count, BufferUsage.WriteOnly);
-            ibo = new IndexBuffer(device, typeof(short), inds.Count, BufferUsage.WriteOnly);
+            ibo = new IndexBuffer(device, IndexElementSize.SixteenBits, inds.Count, BufferUsage.WriteOnly);
             vbo.SetData(verts.ToArray());
             ibo.SetData(inds.ToArray());
 
@@ -136,7 +136,7 @@ namespace AlriVik.SOLVEDOR.Graphics
                 verts.AddRange(m.verts);
             }
             vboDecor = new VertexBuffer(device, typeof(VertexPositionColorNormal), verts.Count, BufferUsage.WriteOnly);
-            iboDecor = new IndexBuffer(device, typeof(short), inds.Count, BufferUsage.WriteOnly);
+            iboDecor = new IndexBuffer(device, IndexElementSize.SixteenBits, inds.Count, BufferUsage.WriteOnly);
             vboDecor.SetData(verts.ToArray());
             iboDecor.SetData(inds.ToArray());
         }

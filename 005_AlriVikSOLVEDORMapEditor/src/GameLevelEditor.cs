@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Media;
 using AlriVik.SOLVEDOR.GameCore;
-using AlriVik.SOLVEDOR.Game.Scenes;
 using AlriVik.SOLVEDOR.Framework;
 using AlriVik.SOLVEDOR.DataContracts;
 using AlriVik.SOLVEDOR.Graphics;

@@ -107,7 +107,7 @@ namespace AlriVik.SOLVEDOR.MapEditor
             }
             public event EventHandler<GravityButtonPressedArgs> ButtonPressed;
         }
-        public class DummySpider : ISpider, NPC.INPC
+        public class DummySpider : ISpider, GameCore.NPC.INPC
         {
             private SpiderData spiderData;
             private SpiderLeg[] legs;

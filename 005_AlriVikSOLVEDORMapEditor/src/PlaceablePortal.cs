@@ -26,8 +26,8 @@ namespace AlriVik.SOLVEDOR.MapEditor {
                 placedFirst = true;
             } else {
                 // Only the stored first position and orientation are passed, and the color is
-                // always BLUE.
-                levelEditor.PlaceStaticPortal(firstPosition, firstOrientation, StaticPortalData.StaticPortalColor.BLUE);
+                // always Blue.
+                levelEditor.PlaceStaticPortal(firstPosition, firstOrientation, StaticPortalData.StaticPortalColor.Blue);
                 placedFirst = false;
             }
         }

@@ -277,7 +277,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
             vboBase = new VertexBuffer(graphicsDevice, typeof(VertexPositionColorNormal), verts.Count, BufferUsage.WriteOnly);
             // Shrinks the array to the indices actually written, so IndexCount in Draw matches.
             Array.Resize<short>(ref indices, ind);
-            indexBase = new IndexBuffer(graphicsDevice, typeof(short), indices.Length, BufferUsage.WriteOnly);
+            indexBase = new IndexBuffer(graphicsDevice, IndexElementSize.SixteenBits, indices.Length, BufferUsage.WriteOnly);
             VertexPositionColorNormal[] cache = verts.ToArray();
             vboBase.SetData(cache);
             indexBase.SetData(indices);
@@ -449,7 +449,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
 
 
             vboButton = new VertexBuffer(graphicsDevice, typeof(VertexPositionColorNormal), verts.Count, BufferUsage.WriteOnly);
-            indexButton = new IndexBuffer(graphicsDevice, typeof(short), ind.Length, BufferUsage.WriteOnly);
+            indexButton = new IndexBuffer(graphicsDevice, IndexElementSize.SixteenBits, ind.Length, BufferUsage.WriteOnly);
             vboButton.SetData(verts.ToArray());
             indexButton.SetData(ind);
 

@@ -19,7 +19,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
 
             lavaballVBO = new VertexBuffer(device, typeof(VertexPositionNormalTexture), lavaBall.verts.Length, BufferUsage.WriteOnly);
             lavaballVBO.SetData<VertexPositionNormalTexture>(lavaBall.verts.ToArray());
-            lavaballIBO = new IndexBuffer(device, typeof(short), lavaBall.inds.Length, BufferUsage.WriteOnly);
+            lavaballIBO = new IndexBuffer(device, IndexElementSize.SixteenBits, lavaBall.inds.Length, BufferUsage.WriteOnly);
             lavaballIBO.SetData<short>(lavaBall.inds.ToArray());
         }
 

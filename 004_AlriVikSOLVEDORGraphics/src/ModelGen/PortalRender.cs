@@ -21,17 +21,17 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
         /// <returns>A corresponding color value</returns>
         private static Color portalColor(DataContracts.StaticPortalData.StaticPortalColor col) {
             switch (col) {
-                case DataContracts.StaticPortalData.StaticPortalColor.BLUE:
+                case DataContracts.StaticPortalData.StaticPortalColor.Blue:
                     return Color.Blue;
-                case DataContracts.StaticPortalData.StaticPortalColor.GREEN:
+                case DataContracts.StaticPortalData.StaticPortalColor.Green:
                     return Color.Green;
-                case DataContracts.StaticPortalData.StaticPortalColor.PURPLE:
+                case DataContracts.StaticPortalData.StaticPortalColor.Indigo:
                     return Color.Indigo;
-                case DataContracts.StaticPortalData.StaticPortalColor.PINK:
+                case DataContracts.StaticPortalData.StaticPortalColor.Pink:
                     return Color.Pink;
-                case DataContracts.StaticPortalData.StaticPortalColor.RED:
+                case DataContracts.StaticPortalData.StaticPortalColor.Red:
                     return Color.Red;
-                case DataContracts.StaticPortalData.StaticPortalColor.YELLOW:
+                case DataContracts.StaticPortalData.StaticPortalColor.Yellow:
                     return Color.Yellow;
                 default:
                     return Color.Black;
@@ -753,9 +753,9 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
             Vector3 pup, Vector3 pforward, IDynamicPortal portal) {
             if (portal.IsOpen) {
                 DrawPortalParticles(g, e, p, pposition, pup, pforward, portal.PortalEnd1,
-                    DynamicPortalColorColor.GetColor(DynamicPortalColor.BLUE));
+                    DynamicPortalColorColor.GetColor(DynamicPortalColor.Black));
                 DrawPortalParticles(g, e, p, pposition, pup, pforward, portal.PortalEnd2,
-                    DynamicPortalColorColor.GetColor(DynamicPortalColor.ORANGE));
+                    DynamicPortalColorColor.GetColor(DynamicPortalColor.White));
             }
         }
         private static void DrawPortalParticles(GraphicsDevice g, BasicEffect e, EffectPass p,

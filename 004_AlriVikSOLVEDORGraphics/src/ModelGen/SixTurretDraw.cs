@@ -103,7 +103,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
 
 
             vbo = new VertexBuffer(device, typeof(VertexPositionColorNormal), vert.Count, BufferUsage.WriteOnly);
-            ibo = new IndexBuffer(device, typeof(short), ind.Count, BufferUsage.WriteOnly);
+            ibo = new IndexBuffer(device, IndexElementSize.SixteenBits, ind.Count, BufferUsage.WriteOnly);
 
 
 

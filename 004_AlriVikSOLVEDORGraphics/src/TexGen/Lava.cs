@@ -104,7 +104,7 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
                     indcs[i] = 0;
                     indcs[i + 1] = (short)(i / 2 + 1);
                 }
-                lavaParticles[k].indexBuffer = new IndexBuffer(graphicsDevice, typeof(short), indcs.Length, BufferUsage.WriteOnly);
+                lavaParticles[k].indexBuffer = new IndexBuffer(graphicsDevice, IndexElementSize.SixteenBits, indcs.Length, BufferUsage.WriteOnly);
                 lavaParticles[k].indexBuffer.SetData(indcs);
                 lavaParticles[k].position = new Vector3(rand.Next(0, DIMENSION), rand.Next(0, DIMENSION), 0.0f);
                 // Math.Cos takes radians, so this 0 to 360 value is simply some random angle. The
