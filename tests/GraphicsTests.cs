@@ -18,9 +18,9 @@ namespace AlriVik.SOLVEDOR.Tests
     [Collection("Window")]
     public class GraphicsTests
     {
-        private readonly GraphicsFixture window;
+        private readonly ProgramFixture window;
 
-        public GraphicsTests(GraphicsFixture window)
+        public GraphicsTests(ProgramFixture window)
         {
             this.window = window;
         }

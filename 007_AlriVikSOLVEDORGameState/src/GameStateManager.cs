@@ -19,8 +19,7 @@ namespace AlriVik.SOLVEDOR.GameState
 		readonly IInputService inputService;
 		readonly GraphicsDeviceManager graphics;
 		/// <summary>
-		/// Static so Contents can be reached without an instance; this file never assigns it, so it
-		/// stays null here.
+		/// Static so Contents can be reached without an instance; the constructor assigns it.
 		/// </summary>
 		static ContentManager contents;
 		ScreenManager screenManager;
@@ -52,7 +51,10 @@ namespace AlriVik.SOLVEDOR.GameState
 			graphics = new GraphicsDeviceManager(this);
 			// Requests a depth buffer with stencil bits for the 3D scenes.
 			graphics.PreferredDepthStencilFormat = DepthFormat.Depth24Stencil8;
+			// Portal views need occlusion queries, which only the HiDef profile has.
+			graphics.GraphicsProfile = GraphicsProfile.HiDef;
 			Content.RootDirectory = "Content";
+			contents = Content;
 			Window.Title = "Pivot";
 			Window.AllowUserResizing = true;
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AlriVik.SOLVEDOR.DataContracts.Settings;
 
 namespace AlriVik.SOLVEDOR.GameState.Model
 {
@@ -93,6 +94,15 @@ namespace AlriVik.SOLVEDOR.GameState.Model
             {
                 GameSoundSwitch.Text = "Game " + sound;
             }
+        }
+
+        /// <summary>
+        /// Leaving the screen stores the volumes, so the next start reapplies them.
+        /// </summary>
+        public override void OnExit()
+        {
+            Facade.UpdateSettingsData(new SettingsData { DefaultVolume = s.GetVolumn("Default"), MusicVolume = s.GetVolumn("Music") });
+            base.OnExit();
         }
     }
 }

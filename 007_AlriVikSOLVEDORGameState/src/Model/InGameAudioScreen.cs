@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AlriVik.SOLVEDOR.DataContracts.Settings;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
@@ -115,6 +116,15 @@ namespace AlriVik.SOLVEDOR.GameState.Model
         void Back_Selected(object sender, EventArgs e)
         {
             Facade.RemoveScreen(this);
+        }
+
+        /// <summary>
+        /// Leaving the screen stores the volumes, so the next start reapplies them.
+        /// </summary>
+        public override void OnExit()
+        {
+            Facade.UpdateSettingsData(new SettingsData { DefaultVolume = s.GetVolumn("Default"), MusicVolume = s.GetVolumn("Music") });
+            base.OnExit();
         }
     }
 }

@@ -23,7 +23,7 @@ namespace AlriVik.SOLVEDOR.GameState.Model
             get { return focusable; }
         }
 
-        public MenuItem(string text, bool focusable = true)
+        public MenuItem(string text, bool isSelectable = true)
         {
             if (text is null)
             {
@@ -31,7 +31,7 @@ namespace AlriVik.SOLVEDOR.GameState.Model
             }
 
             this.text = text;
-            this.focusable = focusable;
+            this.focusable = isSelectable;
         }
 
         internal void FireSelected()

@@ -1,0 +1,9 @@
+namespace AlriVik.SOLVEDOR.Framework.Input
+{
+    public enum MouseButton
+    {
+        Left,
+        Right,
+        Middle
+    }
+}

@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+using AlriVik.SOLVEDOR.Framework.Input;
+using AlriVik.SOLVEDOR.GameState;
+using AlriVik.SOLVEDOR.GameState.Model;
+
+namespace AlriVik.SOLVEDOR.Tests
+{
+    [Collection("Window")]
+    public class ProgramTests
+    {
+        private readonly ProgramFixture program;
+
+        public ProgramTests(ProgramFixture program)
+        {
+            this.program = program;
+        }
+
+        /// <summary>
+        /// Skips the opening logos with Escape, or goes back out of any menu, until the main menu
+        /// is on top.
+        /// </summary>
+        private void ToMainMenu()
+        {
+            for (int i = 0; i < 10 && !(program.Top is MainMenuScreen); i++)
+            {
+                program.Press(Keys.Escape);
+                program.Frames(30);
+            }
+            Assert.IsType<MainMenuScreen>(program.Top);
+        }
+
+        private void Choose(string item)
+        {
+            var menu = (MenuScreenBase)program.Top;
+            while (menu.FocusedItem.Text != item)
+                program.Press(Keys.Down);
+            program.Press(Keys.Enter);
+            program.Frames(30);
+        }
+
+        [Fact]
+        public void TheProgramStartsAtTheOpeningAndReachesTheMainMenu()
+        {
+            program.Frames(1);
+            Assert.Equal(typeof(OpeningScreen), program.FirstScreen);
+
+            ToMainMenu();
+            Assert.Equal(new[] { "Play Game", "Level Editor", "Options", "Credits", "Quit" }, ((MenuScreenBase)program.Top).MenuItems.Select(m => m.Text));
+        }
+
+        [Fact]
+        public void MenuFocusWrapsAroundBothEnds()
+        {
+            ToMainMenu();
+            var menu = (MenuScreenBase)program.Top;
+            Assert.Equal("Play Game", menu.FocusedItem.Text);
+
+            program.Press(Keys.Up);
+            Assert.Equal("Quit", menu.FocusedItem.Text);
+            program.Press(Keys.Down);
+            Assert.Equal("Play Game", menu.FocusedItem.Text);
+        }
+
+        [Fact]
+        public void LeavingTheAudioScreenStoresTheVolumes()
+        {
+            ToMainMenu();
+            Choose("Options");
+            Choose("Audio Settings");
+            var audio = (MenuScreenBase)program.Top;
+            string game = audio.MenuItems.First().Text;
+            program.Press(Keys.Enter, Keys.Right);
+            Assert.NotEqual(game, audio.MenuItems.First().Text);
+
+            Choose("Back");
+
+            string settings = File.ReadAllText(Path.Combine(program.DataFolder, ".Settings.xml"));
+            Assert.Contains("<DefaultVolume>" + Sound.Instance.GetVolumn("Default") + "</DefaultVolume>", settings);
+            Assert.Contains("<MusicVolume>" + Sound.Instance.GetVolumn("Music") + "</MusicVolume>", settings);
+        }
+
+        [Fact]
+        public void SoundKeepsEachCategorysVolumeExactly()
+        {
+            var sound = Sound.Instance;
+            float effects = sound.GetVolumn("Default"), music = sound.GetVolumn("Music");
+            try
+            {
+                sound.SetVolume("Default", 1.5f);
+                sound.SetVolume("Music", 0.5f);
+
+                Assert.Equal(1.5f, sound.GetVolumn("Default"));
+                Assert.Equal(0.5f, sound.GetVolumn("Music"));
+                Assert.Throws<ArgumentException>(() => sound.SetVolume("Speech", 1));
+            }
+            finally
+            {
+                sound.SetVolume("Default", effects);
+                sound.SetVolume("Music", music);
+            }
+        }
+
+        [Fact]
+        public void InputTellsHeldFromPressedAndCentersThePointer()
+        {
+            var keyboard = new KeyboardState();
+            var mouse = new MouseState();
+            Point? movedTo = null;
+            var input = new InputService(() => keyboard, () => mouse, (x, y) => movedTo = new Point(x, y));
+
+            keyboard = new KeyboardState(Keys.W);
+            mouse = new MouseState(10, 20, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            input.Update();
+            Assert.True(input.IsKeyPressed(Keys.W) && input.IsKeyDown(Keys.W));
+            Assert.True(input.IsMouseButtonPressed(MouseButton.Left));
+            Assert.Equal(new[] { Keys.W }, input.GetPressedKeys());
+
+            mouse = new MouseState(10, 20, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            input.Update();
+            Assert.False(input.IsKeyPressed(Keys.W));
+            Assert.True(input.IsKeyDown(Keys.W));
+            Assert.True(input.IsMouseButtonReleased(MouseButton.Left));
+            Assert.Null(movedTo);
+
+            input.CenterMousePosition = new Point(100, 100);
+            mouse = new MouseState(130, 90, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            input.Update();
+            Assert.Equal(new Point(100, 100), movedTo);
+            Assert.Equal(new Point(30, -10), input.MousePosition - input.PreviousMousePosition);
+        }
+    }
+}
