@@ -97,6 +97,41 @@ namespace AlriVik.SOLVEDOR.Tests
         }
 
         /// <summary>
+        /// Skips the opening logos with Escape, or goes back out of any menu or level, until the
+        /// main menu is on top.
+        /// </summary>
+        internal void ToMainMenu()
+        {
+            for (int i = 0; i < 10 && !(Top is MainMenuScreen); i++)
+            {
+                var items = (Top as MenuScreenBase)?.MenuItems.Select(m => m.Text).ToList();
+                if (items != null && items.Contains("Back"))
+                    Choose("Back");
+                else if (items != null && items.Contains("Main Menu"))
+                    Choose("Main Menu");
+                else
+                {
+                    Press(Keys.Escape);
+                    Frames(30);
+                }
+            }
+            Assert.IsType<MainMenuScreen>(Top);
+        }
+
+        /// <summary>
+        /// Moves the focus down to the item and chooses it.
+        /// </summary>
+        internal void Choose(string item)
+        {
+            var menu = (MenuScreenBase)Top;
+            for (int i = 0; i < 20 && menu.FocusedItem.Text != item; i++)
+                Press(Keys.Down);
+            Assert.Equal(item, menu.FocusedItem.Text);
+            Press(Keys.Enter);
+            Frames(30);
+        }
+
+        /// <summary>
         /// The model of the screen on top of the program's screen stack.
         /// </summary>
         internal ScreenBase Top

@@ -20,43 +20,20 @@ namespace AlriVik.SOLVEDOR.Tests
             this.program = program;
         }
 
-        /// <summary>
-        /// Skips the opening logos with Escape, or goes back out of any menu, until the main menu
-        /// is on top.
-        /// </summary>
-        private void ToMainMenu()
-        {
-            for (int i = 0; i < 10 && !(program.Top is MainMenuScreen); i++)
-            {
-                program.Press(Keys.Escape);
-                program.Frames(30);
-            }
-            Assert.IsType<MainMenuScreen>(program.Top);
-        }
-
-        private void Choose(string item)
-        {
-            var menu = (MenuScreenBase)program.Top;
-            while (menu.FocusedItem.Text != item)
-                program.Press(Keys.Down);
-            program.Press(Keys.Enter);
-            program.Frames(30);
-        }
-
         [Fact]
         public void TheProgramStartsAtTheOpeningAndReachesTheMainMenu()
         {
             program.Frames(1);
             Assert.Equal(typeof(OpeningScreen), program.FirstScreen);
 
-            ToMainMenu();
+            program.ToMainMenu();
             Assert.Equal(new[] { "Play Game", "Level Editor", "Options", "Credits", "Quit" }, ((MenuScreenBase)program.Top).MenuItems.Select(m => m.Text));
         }
 
         [Fact]
         public void MenuFocusWrapsAroundBothEnds()
         {
-            ToMainMenu();
+            program.ToMainMenu();
             var menu = (MenuScreenBase)program.Top;
             Assert.Equal("Play Game", menu.FocusedItem.Text);
 
@@ -69,15 +46,15 @@ namespace AlriVik.SOLVEDOR.Tests
         [Fact]
         public void LeavingTheAudioScreenStoresTheVolumes()
         {
-            ToMainMenu();
-            Choose("Options");
-            Choose("Audio Settings");
+            program.ToMainMenu();
+            program.Choose("Options");
+            program.Choose("Audio Settings");
             var audio = (MenuScreenBase)program.Top;
             string game = audio.MenuItems.First().Text;
             program.Press(Keys.Enter, Keys.Right);
             Assert.NotEqual(game, audio.MenuItems.First().Text);
 
-            Choose("Back");
+            program.Choose("Back");
 
             string settings = File.ReadAllText(Path.Combine(program.DataFolder, ".Settings.xml"));
             Assert.Contains("<DefaultVolume>" + Sound.Instance.GetVolumn("Default") + "</DefaultVolume>", settings);

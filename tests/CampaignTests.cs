@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+using AlriVik.SOLVEDOR.DataContracts;
+using AlriVik.SOLVEDOR.GameCore;
+using AlriVik.SOLVEDOR.GameCore.NPC;
+using AlriVik.SOLVEDOR.GameState.Model;
+
+namespace AlriVik.SOLVEDOR.Tests
+{
+    [Collection("Window")]
+    public class CampaignTests
+    {
+        private static readonly string[] campaign = { "Bienvenue!", "What is going on", "Oooh a button", "Lava Hurts", "Button Intro", "Portal Intro", "Hot Spider", "Spiders", "Gravity", "StaticPortals", "Relativity", "Lava Falls", "Placement", "Level A" };
+
+        private readonly ProgramFixture program;
+
+        public CampaignTests(ProgramFixture program)
+        {
+            this.program = program;
+        }
+
+        /// <summary>
+        /// Each level, loaded through the content pipeline, is finished by walking ahead; the walk
+        /// stops while the world turns, as a player lets go.
+        /// </summary>
+        [Fact]
+        public void EveryCampaignLevelLoadsAndWalkingAheadFinishesIt()
+        {
+            foreach (var name in campaign)
+            {
+                LevelData level = null;
+                program.Run(g => level = g.Content.Load<LevelData>("Levels/" + name));
+                var engine = GameCoreFactory.CreateEngine(level);
+                var ai = new AIEngine(engine);
+                bool completed = false, lost = false;
+                int turns = 0;
+                engine.GameCompleted += (s, e) => completed = true;
+                engine.GameLost += (s, e) => lost = true;
+                engine.RotationStarted += (s, e) => engine.Player.MoveDirection = Vector2.Zero;
+                engine.RotationEnded += (s, e) => turns++;
+                GameCoreTests.Run(engine, 1, null, ai);
+                engine.Player.MoveDirection = new Vector2(0, -1);
+
+                Assert.True(GameCoreTests.Run(engine, 20, () => completed || lost, ai) && completed, name);
+                Assert.Equal(name == "Relativity" ? 2 : level.Buttons.Count, turns);
+            }
+        }
+
+        [Fact]
+        public void CompletingALevelUnlocksTheNextAndIsSaved()
+        {
+            program.ToMainMenu();
+            program.Choose("Play Game");
+            Assert.Equal(new[] { "Bienvenue!", "Back" }, ((MenuScreenBase)program.Top).MenuItems.Select(m => m.Text));
+
+            program.Choose("Bienvenue!");
+            program.Keyboard = new KeyboardState(Keys.W);
+            for (int i = 0; i < 600 && !(program.Top is LevelCompletedScreen); i++)
+                program.Frames(1);
+            program.Keyboard = new KeyboardState();
+            Assert.IsType<LevelCompletedScreen>(program.Top);
+            Assert.Contains("<Name>Bienvenue!</Name>", File.ReadAllText(Path.Combine(program.DataFolder, "FakeUser.xml")));
+
+            program.Choose("Main Menu");
+            program.Choose("Play Game");
+            Assert.Equal(new[] { "Bienvenue!", "What is going on", "Back" }, ((MenuScreenBase)program.Top).MenuItems.Select(m => m.Text));
+        }
+    }
+}
