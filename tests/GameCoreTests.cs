@@ -24,6 +24,10 @@ namespace AlriVik.SOLVEDOR.Tests
             return level;
         }
 
+        /// <summary>
+        /// Per thread, because test classes run in parallel and each engine needs its own clock.
+        /// </summary>
+        [ThreadStatic]
         private static TimeSpan time;
 
         /// <summary>

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
@@ -23,14 +22,8 @@ namespace AlriVik.SOLVEDOR.Framework
         /// </summary>
         public static IntBoundingBox CreateFromPoints(IEnumerable<Vector3> points)
         {
-            Vector3 min = new Vector3(float.MaxValue);
-            Vector3 max = new Vector3(float.MinValue);
-            foreach (Vector3 p in points)
-            {
-                min = Vector3.Min(min, p);
-                max = Vector3.Max(max, p);
-            }
-            return new IntBoundingBox(GameMath.Floor(min).ToIntVector3(), GameMath.Ceiling(max).ToIntVector3());
+            BoundingBox box = BoundingBox.CreateFromPoints(points);
+            return new IntBoundingBox(GameMath.Floor(box.Min).ToIntVector3(), GameMath.Ceiling(box.Max).ToIntVector3());
         }
 
         public bool Intersects(IntBoundingBox other)

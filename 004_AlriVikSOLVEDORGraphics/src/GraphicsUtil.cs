@@ -402,18 +402,30 @@ namespace AlriVik.SOLVEDOR.Graphics
                 return Stencil(state.ReferenceStencil, state.StencilFunction, state.StencilPass, true, false, CompareFunction.LessEqual, state.StencilEnable);
             }
 
+            /// <summary>
+            /// The states are asked for every frame, so each distinct one is made once and kept.
+            /// </summary>
+            private static readonly Dictionary<(int, CompareFunction, StencilOperation, bool, bool, CompareFunction, bool), Microsoft.Xna.Framework.Graphics.DepthStencilState> states =
+                new Dictionary<(int, CompareFunction, StencilOperation, bool, bool, CompareFunction, bool), Microsoft.Xna.Framework.Graphics.DepthStencilState>();
+
             private static Microsoft.Xna.Framework.Graphics.DepthStencilState Stencil(int reference, CompareFunction function, StencilOperation pass, bool depth, bool depthWrite, CompareFunction depthFunction, bool stencil = true)
             {
-                return new Microsoft.Xna.Framework.Graphics.DepthStencilState
+                var key = (reference, function, pass, depth, depthWrite, depthFunction, stencil);
+                Microsoft.Xna.Framework.Graphics.DepthStencilState state;
+                if (!states.TryGetValue(key, out state))
                 {
-                    DepthBufferEnable = depth,
-                    DepthBufferWriteEnable = depthWrite,
-                    DepthBufferFunction = depthFunction,
-                    StencilEnable = stencil,
-                    StencilFunction = function,
-                    StencilPass = pass,
-                    ReferenceStencil = reference
-                };
+                    states[key] = state = new Microsoft.Xna.Framework.Graphics.DepthStencilState
+                    {
+                        DepthBufferEnable = depth,
+                        DepthBufferWriteEnable = depthWrite,
+                        DepthBufferFunction = depthFunction,
+                        StencilEnable = stencil,
+                        StencilFunction = function,
+                        StencilPass = pass,
+                        ReferenceStencil = reference
+                    };
+                }
+                return state;
             }
         }
     }
