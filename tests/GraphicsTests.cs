@@ -113,7 +113,19 @@ namespace AlriVik.SOLVEDOR.Tests
 
                 var pixels = new Color[device.PresentationParameters.BackBufferWidth * device.PresentationParameters.BackBufferHeight];
                 device.GetBackBufferData(pixels);
-                Assert.True(pixels.Distinct().Count() > 20);
+                // The camera faces the brick, concrete and lava cubes. Brick and lava are drawn after
+                // the metal floor, and the nearest lava ball stands out of the lava cube's face;
+                // untextured they come out white, and the balls black.
+                Vector3 eye = engine.Player.EyePosition;
+                var view = Matrix.CreateLookAt(eye, eye + engine.Player.Forward, -engine.Player.Down);
+                var projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, device.Viewport.AspectRatio, .1f, 1000);
+                Vector3 ball = engine.LavaBalls.Select(b => b.Center).OrderBy(c => Vector3.Distance(c, eye)).First();
+                foreach (Vector3 point in new[] { new Vector3(-10, 10, -25), new Vector3(10, 10, -25), ball })
+                {
+                    Vector3 screen = device.Viewport.Project(point, projection, view, Matrix.Identity);
+                    Color pixel = pixels[(int)screen.Y * device.Viewport.Width + (int)screen.X];
+                    Assert.True(pixel.R > 2 * pixel.B + 20, $"{point} drawn as {pixel}");
+                }
             });
         }
 

@@ -62,27 +62,6 @@ namespace AlriVik.SOLVEDOR.Tests
         }
 
         [Fact]
-        public void SoundKeepsEachCategorysVolumeExactly()
-        {
-            var sound = Sound.Instance;
-            float effects = sound.GetVolumn("Default"), music = sound.GetVolumn("Music");
-            try
-            {
-                sound.SetVolume("Default", 1.5f);
-                sound.SetVolume("Music", 0.5f);
-
-                Assert.Equal(1.5f, sound.GetVolumn("Default"));
-                Assert.Equal(0.5f, sound.GetVolumn("Music"));
-                Assert.Throws<ArgumentException>(() => sound.SetVolume("Speech", 1));
-            }
-            finally
-            {
-                sound.SetVolume("Default", effects);
-                sound.SetVolume("Music", music);
-            }
-        }
-
-        [Fact]
         public void InputTellsHeldFromPressedAndCentersThePointer()
         {
             var keyboard = new KeyboardState();

@@ -157,14 +157,14 @@ namespace AlriVik.SOLVEDOR.Graphics
             effect.VertexColorEnabled = true;
             effect.TextureEnabled = false;
             effect.TextureEnabled = false;
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
 
             if (goalVertices != null)
                 device.DrawIndexedPrimitives(Microsoft.Xna.Framework.Graphics.PrimitiveType.TriangleList, 0, 0, goalVertices.VertexCount, 0, goalIndices.IndexCount / 3);
 
             effect.Alpha = 1;
             effect.World = world;
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
 
             if (drawGoalBounds)
             {

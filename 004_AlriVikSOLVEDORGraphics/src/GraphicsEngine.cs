@@ -289,6 +289,9 @@ namespace AlriVik.SOLVEDOR.Graphics
                 effect.World = world;
             }
 
+            // BasicEffect picks its technique from the flags when a pass is applied, so the
+            // technique is brought up to date before its pass is taken for the tiles.
+            effect.CurrentTechnique.Passes[0].Apply();
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
             {
                 effect.TextureEnabled = true;
@@ -570,7 +573,7 @@ namespace AlriVik.SOLVEDOR.Graphics
                 var oldStconciles = device.DepthStencilState;
                 device.BlendState = BlendState.Additive;
                 device.DepthStencilState = GraphicsUtil.DepthStencilState.DepthNone(oldStconciles);
-                pass.Apply();
+                effect.CurrentTechnique.Passes[0].Apply();
 
                 foreach (var marker in markedBoxes)
                 {
@@ -589,7 +592,7 @@ namespace AlriVik.SOLVEDOR.Graphics
                 // Arrows are lit solid models, unlike the box outlines.
                 effect.LightingEnabled = true;
                 effect.Alpha = 1;
-                pass.Apply();
+                effect.CurrentTechnique.Passes[0].Apply();
                 device.DepthStencilState = GraphicsUtil.DepthStencilState.DepthNone(oldStconciles);
                 foreach (var marker in markedArrows)
                 {

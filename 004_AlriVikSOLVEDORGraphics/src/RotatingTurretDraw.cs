@@ -160,7 +160,7 @@ namespace AlriVik.SOLVEDOR.Graphics
             effect.TextureEnabled = false;
             effect.LightingEnabled = true;
 
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
 
             device.SetVertexBuffer(vbo);
             device.Indices = (ibo);
@@ -169,7 +169,7 @@ namespace AlriVik.SOLVEDOR.Graphics
 
             effect.World = (Matrix.CreateFromAxisAngle(Vector3.Forward, (float)gt.TotalGameTime.TotalMilliseconds / 300.0f) * w);
             
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
             device.SetVertexBuffer(vboDecor);
             device.Indices = (iboDecor);
             device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, vboDecor.VertexCount, 0, iboDecor.IndexCount / 3);

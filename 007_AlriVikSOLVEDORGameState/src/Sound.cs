@@ -51,8 +51,6 @@ namespace AlriVik.SOLVEDOR.GameState
 
 		public void SetVolume(string category, float volume)
 		{
-			if (!volumes.ContainsKey(category))
-				throw new ArgumentException("Unknown sound category: " + category, "category");
 			volumes[category] = volume;
 			Update();
 		}

@@ -457,7 +457,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
 
 
         /// <summary>
-        /// Sets World on the effect but applies the pass given by the caller; the projection and
+        /// Sets World on the effect and applies its current pass; the pass, projection and
         /// view arguments are not used here.
         /// </summary>
         public void Draw(Matrix world, EffectPass pass, Matrix projection, Matrix view)
@@ -465,7 +465,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
             effect.World = (world);
             effect.TextureEnabled = false;
             effect.VertexColorEnabled = true;
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
 
             graphicsDevice.SetVertexBuffer(vboBase);
             graphicsDevice.Indices = (indexBase);

@@ -44,7 +44,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
                 // Draws the sphere at 1.375 times the ball's radius, e.g. radius 2 gives 2.75.
                 effect.World = Matrix.CreateScale(ball.Radius * 1.375f) * Matrix.CreateTranslation(ball.Center);
                 // Apply must run after World is set so this ball's transform reaches the GPU.
-                pass.Apply();
+                effect.CurrentTechnique.Passes[0].Apply();
                 device.DrawIndexedPrimitives(Microsoft.Xna.Framework.Graphics.PrimitiveType.TriangleList, 0, 0, lavaballVBO.VertexCount, 0, lavaballIBO.IndexCount / 3);
                 // World is put back after each ball so the caller's value is left on the effect.
                 effect.World = wb;

@@ -321,7 +321,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
                     DepthBias = multi ? -0.0001f * nests : -0.0001f
                 };
             }
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
             VertexPositionColor[] portalDiskVertsVerts = portalDiskVerts.ToArray();
             VertexPositionColor[] portalDiskVertsIterVertex = portalDiskVerts.ToArray();
             short[] portalDiskVertsInds = portalDiskInds.ToArray();
@@ -369,7 +369,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
             effect.World = Matrix.CreateTranslation(Vector3.Zero);
             effect.View = Matrix.CreateLookAt(new Vector3(0, 0, 0), new Vector3(0, 0, 1), new Vector3(0, 1, 0));
             effect.Projection = Matrix.CreateOrthographic(1, 1, 1f, 1024);
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
             
             // Full-screen quad at the far depth, drawn with the sky colour; its stencil state,
             // keyed to innerNest, marks and resets the area seen through the portal before the
@@ -443,7 +443,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
                         effect.View = Matrix.CreateLookAt(Vector3.Backward, Vector3.Zero, new Vector3(0, 1, 0));
                         effect.Projection = Matrix.CreateOrthographicOffCenter(0, graphicsDevice.Viewport.Width, graphicsDevice.Viewport.Height, 0, -1, 1);
                         effect.Texture = lastFrame;
-                        pass.Apply();
+                        effect.CurrentTechnique.Passes[0].Apply();
 
                         float framewidth = lastFrame.Width;
                         float frameheight = lastFrame.Height;
@@ -487,7 +487,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
             effect.LightingEnabled = false;
             effect.VertexColorEnabled = true;
             effect.Alpha = 0;
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
             // With zero alpha, the disk only lowers the stencil count back to the enclosing level,
             // so sibling portals at that level see the original marks.
             if (multi) {
@@ -565,7 +565,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
                 effect.World = Matrix.CreateTranslation(Vector3.Zero);
                 effect.View = Matrix.CreateLookAt(Vector3.Backward, Vector3.Zero, new Vector3(0, 1, 0));
                 effect.Projection = Matrix.CreateOrthographicOffCenter(0, graphicsDevice.Viewport.Width, graphicsDevice.Viewport.Height, 0, -1, 1);
-                pass.Apply();
+                effect.CurrentTechnique.Passes[0].Apply();
 
                 if (drawBounds) {
                     graphicsDevice.DrawUserPrimitives(PrimitiveType.LineStrip, new VertexPositionColor[] {
@@ -643,7 +643,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
             effect.TextureEnabled = false;
             RasterizerState cachedRast = g.RasterizerState;
             g.RasterizerState = RasterizerState.CullNone;
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
             List<VertexPositionColor> portalDiskVerts;
             List<short> portalDiskInds;
             // The cross product of Right and Up is the surface normal; the disk is shifted 0.1
@@ -768,7 +768,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
             e.LightingEnabled = false;
             e.VertexColorEnabled = true;
             e.TextureEnabled = false;
-            p.Apply();
+            e.CurrentTechnique.Passes[0].Apply();
             for (int i = 0; i < verts.Length; i++) {
                 // verts is shared by every portal end, and this loop overwrites its RGB each draw;
                 // only alpha is kept, so it is recomputed from alpha each time. The +25 lifts dark

@@ -140,7 +140,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
 
             effect.World = Matrix.CreateFromYawPitchRoll(tur.angle.X, tur.angle.Y, tur.angle.Z) * Matrix.CreateTranslation(turret.Center);
 
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
             device.SetVertexBuffer(vbo);
             device.Indices = ibo;
 

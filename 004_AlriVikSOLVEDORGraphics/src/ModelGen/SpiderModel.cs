@@ -101,7 +101,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
             effect.LightingEnabled = true;
             effect.VertexColorEnabled = true;
             effect.TextureEnabled = false;
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
 
             foreach (var part in Parts(spider))
                 DrawModel(part);
@@ -161,12 +161,12 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
                 effect.Alpha = 1 - (float)piece.frames / BROKEN_FRAMES;
                 effect.World = Matrix.CreateTranslation(-piece.origin) * Matrix.CreateFromAxisAngle(piece.axis, piece.angle)
                     * Matrix.CreateTranslation(piece.origin + piece.offset) * world;
-                pass.Apply();
+                effect.CurrentTechnique.Passes[0].Apply();
                 DrawModel(piece.model);
             }
             effect.Alpha = 1;
             effect.World = world;
-            pass.Apply();
+            effect.CurrentTechnique.Passes[0].Apply();
         }
     }
 }
