@@ -30,7 +30,7 @@ namespace Microsoft.Xna.Framework.Media
         public int Height { get; }
     }
 
-    public sealed class VideoPlayer
+    public sealed class VideoPlayer : IDisposable
     {
         private readonly Stopwatch clock = new Stopwatch();
         private Video video;
@@ -79,6 +79,12 @@ namespace Microsoft.Xna.Framework.Media
         public void Stop()
         {
             clock.Reset();
+        }
+
+        public void Dispose()
+        {
+            Stop();
+            frame?.Dispose();
         }
 
         public Texture2D GetTexture()

@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 using AlriVik.SOLVEDOR.DataContracts;
 using AlriVik.SOLVEDOR.GameCore;
 using AlriVik.SOLVEDOR.GameCore.NPC;
+using AlriVik.SOLVEDOR.GameState;
 using AlriVik.SOLVEDOR.GameState.Model;
 
 namespace AlriVik.SOLVEDOR.Tests
@@ -48,6 +50,29 @@ namespace AlriVik.SOLVEDOR.Tests
                 Assert.True(GameCoreTests.Run(engine, 20, () => completed || lost, ai) && completed, name);
                 Assert.Equal(name == "Relativity" ? 2 : level.Buttons.Count, turns);
             }
+        }
+
+        [Fact]
+        public void AnUnreadableSaveIsNotOverwrittenWhenALevelIsCompleted()
+        {
+            string path = Path.Combine(program.DataFolder, "FakeUser.xml");
+            string saved = File.Exists(path) ? File.ReadAllText(path) : null;
+            File.WriteAllText(path, "<GameProgressData");
+            try
+            {
+                program.Run(g => ((IModelFacade)typeof(GameStateManager).GetField("modelFacade", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(g)).GoToLevelCompletedScreen("Bienvenue!"));
+                program.Frames(2);
+                Assert.IsType<LevelCompletedScreen>(program.Top);
+                Assert.Equal("<GameProgressData", File.ReadAllText(path));
+            }
+            finally
+            {
+                if (saved == null)
+                    File.Delete(path);
+                else
+                    File.WriteAllText(path, saved);
+            }
+            program.ToMainMenu();
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -58,6 +59,50 @@ namespace AlriVik.SOLVEDOR.Tests
             string settings = File.ReadAllText(Path.Combine(program.DataFolder, ".Settings.xml"));
             Assert.Contains("<DefaultVolume>" + Sound.Instance.GetVolumn("Default") + "</DefaultVolume>", settings);
             Assert.Contains("<MusicVolume>" + Sound.Instance.GetVolumn("Music") + "</MusicVolume>", settings);
+        }
+
+        [Fact]
+        public void SavingFromTheEditorPauseMenuTellsWhetherItWorked()
+        {
+            program.ToMainMenu();
+            program.Choose("Level Editor");
+            program.Choose("New Level");
+            if (program.Top is LevelEditorNewScreen)
+                program.Press(Keys.Enter);
+            program.Frames(30);
+            program.Press(Keys.Escape);
+            program.Frames(30);
+            var pause = Assert.IsType<LevelEditorPauseScreen>(program.Top);
+            var editor = (MapEditor.GameLevelEditor)typeof(LevelEditorPauseScreen).GetField("levelEditor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pause);
+            // A folder in the level file's place makes the save fail.
+            string file = Path.Combine(program.DataFolder, "Levels", editor.LevelName + ".xml");
+            Directory.CreateDirectory(file);
+
+            program.Choose("Save");
+            Assert.Contains("Save failed", pause.MenuItems.Select(m => m.Text));
+
+            Directory.Delete(file);
+            program.Choose("Save failed");
+            Assert.Contains("Save", pause.MenuItems.Select(m => m.Text));
+            Assert.True(File.Exists(file));
+            program.ToMainMenu();
+        }
+
+        [Fact]
+        public void TextInputTakesNewKeysWhileAnotherIsHeld()
+        {
+            var keyboard = new KeyboardState();
+            var input = new InputService(() => keyboard, () => new MouseState(), (x, y) => { });
+            var control = new ControlFacade(input);
+            var text = new TextInput();
+
+            foreach (var keys in new[] { new[] { Keys.S }, new[] { Keys.S, Keys.E }, new[] { Keys.S, Keys.E, Keys.T }, new Keys[0] })
+            {
+                keyboard = new KeyboardState(keys);
+                input.Update();
+                text.Update(control);
+            }
+            Assert.Equal("set", text.Input);
         }
 
         [Fact]

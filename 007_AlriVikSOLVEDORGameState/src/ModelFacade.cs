@@ -72,8 +72,8 @@ namespace AlriVik.SOLVEDOR.GameState
         }
 
         /// <summary>
-        /// Removal by model runs the screen's exit hooks in the screen manager but leaves the entry
-        /// in its list.
+        /// Removal by model runs the screen's exit hooks in the screen manager, and the view's exit
+        /// takes the entry out of its list.
         /// </summary>
         public bool RemoveScreen(ScreenBase screen)
         {

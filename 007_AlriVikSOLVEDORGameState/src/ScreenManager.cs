@@ -164,8 +164,8 @@ namespace AlriVik.SOLVEDOR.GameState
         }
 
         /// <summary>
-        /// Runs exit on the most recent matching screen but leaves it in the list, so it is still
-        /// drawn and updated.
+        /// Runs exit on the most recent matching screen; its view's exit removes it from the list,
+        /// a menu's once it has slid out.
         /// </summary>
         internal bool Remove(ScreenBase screen)
         {
@@ -216,8 +216,8 @@ namespace AlriVik.SOLVEDOR.GameState
         }
 
         /// <summary>
-        /// Calls exit on every screen from top to bottom without removing any, so they remain in
-        /// the list afterwards.
+        /// Calls exit on every screen from top to bottom; each view's exit removes its screen from
+        /// the list, a menu's once it has slid out.
         /// </summary>
         private void Reset()
         {

@@ -80,9 +80,8 @@ namespace AlriVik.SOLVEDOR.GameState
             foreach (Keys key in keys)
             {
                 nkeys.Add(key);
-                // Returns instead of skipping, so one held key stops the rest of this frame's keys
-                // from being handled or recorded as held.
-                if (pkeys.Contains(key)) return;
+                // A key held since last frame is only recorded, so the other keys are still handled.
+                if (pkeys.Contains(key)) continue;
                 if (key >= Keys.A && key <= Keys.Z)
                 {
                     insert((char)((uppercase ? 'A' : 'a') + (key - Keys.A)));

@@ -27,19 +27,24 @@ namespace AlriVik.SOLVEDOR.GameState.Model
             // See if the level is already saved. If not, save it
 
             GameProgressData progressData = new GameProgressData();
+            bool progressRead = true;
             try
             {
-                // Any failure while reading leaves an empty progress object, so a save later on
-                // can replace what was stored.
+                // No save file yet leaves an empty progress object; after any other failure while
+                // reading nothing is saved, so the stored progress is kept.
                 progressData = facade.GetSaveGameData();
+            }
+            catch (System.IO.FileNotFoundException)
+            {
             }
             catch
             {
+                progressRead = false;
             }
 
             List<CompletedLevelData> completedLevels = progressData.CompletedLevels;
             // Names are compared exactly, so the same level is never added twice.
-            if (completedLevels.All(p => p.Name != levelName))
+            if (progressRead && completedLevels.All(p => p.Name != levelName))
             {
                 try
                 {

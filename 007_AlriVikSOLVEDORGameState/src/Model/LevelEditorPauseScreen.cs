@@ -45,12 +45,13 @@ namespace AlriVik.SOLVEDOR.GameState.Model
 
 		void Save_Selected(object sender, EventArgs e)
 		{
-			// Any save failure is swallowed, so the menu stays open and the player gets no error.
+			// The menu stays open, and the item tells whether the level was saved.
 			try
 			{
 				Facade.UpdateCustomLevel(levelEditor.LevelName, levelEditor.GetLevelData());
+				((MenuItem)sender).Text = "Save";
 			}
-			catch (Exception) { }
+			catch (Exception) { ((MenuItem)sender).Text = "Save failed"; }
 		}
 
 		void Quit_Selected(object sender, EventArgs e)

@@ -44,6 +44,13 @@ namespace AlriVik.SOLVEDOR.GameState.View
             base.Update(gameTime, coveredByScreen);
         }
 
+        public override void OnExit()
+        {
+            // Leaving the credits, before or after the video ends, stops and releases the player.
+            player.Dispose();
+            base.OnExit();
+        }
+
         public override void Draw(GameTime gameTime)
         {
             Texture2D videoTexture = null;
