@@ -305,15 +305,30 @@ namespace AlriVik.SOLVEDOR.Graphics
 
         public static RasterizerState EnableScissorTest(RasterizerState state)
         {
-            return new RasterizerState
+            return Rasterizer(state.CullMode, state.FillMode, state.DepthBias, true);
+        }
+
+        /// <summary>
+        /// The portal states are asked for every frame, so each distinct one is made once and kept.
+        /// </summary>
+        private static readonly Dictionary<(CullMode, FillMode, float, bool), RasterizerState> rasterizerStates =
+            new Dictionary<(CullMode, FillMode, float, bool), RasterizerState>();
+
+        public static RasterizerState Rasterizer(CullMode cullMode, FillMode fillMode, float depthBias, bool scissorTest)
+        {
+            var key = (cullMode, fillMode, depthBias, scissorTest);
+            RasterizerState state;
+            if (!rasterizerStates.TryGetValue(key, out state))
             {
-                CullMode = state.CullMode,
-                FillMode = state.FillMode,
-                DepthBias = state.DepthBias,
-                SlopeScaleDepthBias = state.SlopeScaleDepthBias,
-                MultiSampleAntiAlias = state.MultiSampleAntiAlias,
-                ScissorTestEnable = true
-            };
+                rasterizerStates[key] = state = new RasterizerState
+                {
+                    CullMode = cullMode,
+                    FillMode = fillMode,
+                    DepthBias = depthBias,
+                    ScissorTestEnable = scissorTest
+                };
+            }
+            return state;
         }
 
         /// <summary>

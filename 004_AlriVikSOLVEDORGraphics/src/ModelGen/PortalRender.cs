@@ -315,11 +315,8 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
             if (isClose && distCameraToPortal < 9) {
                 graphicsDevice.DepthStencilState = GraphicsUtil.DepthStencilState.DepthNone(graphicsDevice.DepthStencilState);
             } else {
-                graphicsDevice.RasterizerState = new RasterizerState() {
-                    CullMode = cachedRast.CullMode,
-                    FillMode = cachedRast.FillMode,
-                    DepthBias = multi ? -0.0001f * nests : -0.0001f
-                };
+                graphicsDevice.RasterizerState = GraphicsUtil.Rasterizer(cachedRast.CullMode, cachedRast.FillMode,
+                    multi ? -0.0001f * nests : -0.0001f, false);
             }
             effect.CurrentTechnique.Passes[0].Apply();
             VertexPositionColor[] portalDiskVertsVerts = portalDiskVerts.ToArray();
@@ -478,6 +475,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
                 }
 
             }
+            q.Dispose();
             graphicsDevice.ScissorRectangle = cachedScissor;
             effect.Projection = oldProj;
             effect.View = oldView;
@@ -517,8 +515,8 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
             if (!DebugMode.renderPortalCulling) return;
             // Turns the failure code's bytes into RGBA, so each DebugFailureType draws its cross
             // in its own colour.
-            Color col = new Color(((uint)fail >> 24) & 0xFF, ((uint)fail >> 16) & 0xFF,
-                ((uint)fail >> 8) & 0xFF, ((uint)fail >> 0) & 0xFF);
+            Color col = new Color((int)(((uint)fail >> 24) & 0xFF), (int)(((uint)fail >> 16) & 0xFF),
+                (int)(((uint)fail >> 8) & 0xFF), (int)(((uint)fail >> 0) & 0xFF));
             graphicsDevice.DrawUserPrimitives(PrimitiveType.LineList, new VertexPositionColor[] {
                     new VertexPositionColor(projectedSurface[0], col),
                     new VertexPositionColor(projectedSurface[2], col),

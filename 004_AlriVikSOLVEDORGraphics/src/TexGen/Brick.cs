@@ -36,7 +36,9 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
 
         void generate()
         {
-            // With the mipmap flag set, generateMipMaps can write levels below 0.
+            // With the mipmap flag set, generateMipMaps can write levels below 0. A regeneration
+            // releases the target it replaces.
+            texture?.Dispose();
             texture = new RenderTarget2D(graphicsDevice,
                 TEXDIM, TEXDIM, true,
                 SurfaceFormat.Color,
@@ -53,9 +55,8 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
             plb.Begin();
             for (int i = 0; i < specsPerFrame; i++)
             {
-                // Needs TEXDIM * 4 / 5 above 32, meaning TEXDIM of at least 41, or Random.Next
-                // throws.
-                int scale = rand.Next(32, TEXDIM * 4 / 5);
+                // Below a TEXDIM of 40 the range is empty and the scale is 32.
+                int scale = rand.Next(32, Math.Max(32, TEXDIM * 4 / 5));
                 int brightness = rand.Next(180, 255);
                 Vector3 v = new Vector3(rand.Next(TEXDIM), rand.Next(TEXDIM), 0);
                 Color c = new Color(brightness, 0, 0);

@@ -24,6 +24,8 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
 
         void generate()
         {
+            texture?.Dispose();
+            concreteNoise?.Dispose();
             texture = new RenderTarget2D(graphicsDevice, TEXDIM, TEXDIM, true, SurfaceFormat.Color, DepthFormat.None);
             concreteNoise = new Texture2D(graphicsDevice, TEXDIM, TEXDIM, false, SurfaceFormat.Color);
 
@@ -52,6 +54,7 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
             sb.Begin();
             sb.Draw(concreteNoise, new Rectangle(0, 0, TEXDIM, TEXDIM), Color.White);
             sb.End();
+            sb.Dispose();
             graphicsDevice.SetRenderTarget(null);
         }
 

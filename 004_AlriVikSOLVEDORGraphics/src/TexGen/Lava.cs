@@ -128,8 +128,8 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
             effect.CurrentTechnique.Passes[0].Apply();
 
             // primitiveCount is passed as IndexCount - 1. With a strip of n indices, n - 2
-            // triangles can actually be drawn.
-            graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleStrip, 0, 0, vertexCount, 0, primitiveCount);
+            // triangles can actually be drawn, so one fewer is drawn.
+            graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleStrip, 0, 0, vertexCount, 0, primitiveCount - 1);
         }
 
         /// <summary>

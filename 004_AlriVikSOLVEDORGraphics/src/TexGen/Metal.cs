@@ -21,6 +21,7 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
 
         void generate()
         {
+            texture?.Dispose();
             texture = new RenderTarget2D(graphicsDevice, TEXDIM, TEXDIM, true, SurfaceFormat.Color, DepthFormat.None);
             graphicsDevice.SetRenderTarget(texture);
             graphicsDevice.Clear(Color.DarkGray);

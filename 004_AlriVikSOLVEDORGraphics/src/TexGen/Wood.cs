@@ -18,7 +18,8 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
         static void generate()
         {
             // Mipmapped color target with no depth buffer; a new target is created on every
-            // regeneration.
+            // regeneration, and the one it replaces is released.
+            texture?.Dispose();
             texture = new RenderTarget2D(graphicsDevice, TEXDIM, TEXDIM, true, SurfaceFormat.Color, DepthFormat.None);
             graphicsDevice.SetRenderTarget(texture);
             graphicsDevice.Clear(new Color(240, 120, 0));
