@@ -40,15 +40,22 @@ namespace AlriVik.SOLVEDOR.Tests
                 var ai = new AIEngine(engine);
                 bool completed = false, lost = false;
                 int turns = 0;
+                Matrix? lastEnd = null;
+                bool startsWhereTheLastEnded = true;
                 engine.GameCompleted += (s, e) => completed = true;
                 engine.GameLost += (s, e) => lost = true;
-                engine.RotationStarted += (s, e) => engine.Player.MoveDirection = Vector2.Zero;
-                engine.RotationEnded += (s, e) => turns++;
+                engine.RotationStarted += (s, e) =>
+                {
+                    engine.Player.MoveDirection = Vector2.Zero;
+                    startsWhereTheLastEnded &= lastEnd == null || Vector3.Distance(lastEnd.Value.Up, e.StartRotation.Up) + Vector3.Distance(lastEnd.Value.Forward, e.StartRotation.Forward) < 0.01f;
+                };
+                engine.RotationEnded += (s, e) => { turns++; lastEnd = e.EndRotation; };
                 GameCoreTests.Run(engine, 1, null, ai);
                 engine.Player.MoveDirection = new Vector2(0, -1);
 
                 Assert.True(GameCoreTests.Run(engine, 20, () => completed || lost, ai) && completed, name);
                 Assert.Equal(name == "Relativity" ? 2 : level.Buttons.Count, turns);
+                Assert.True(startsWhereTheLastEnded, name);
             }
         }
 

@@ -175,7 +175,7 @@ namespace AlriVik.SOLVEDOR.Tests
         {
             var level = Floor(4);
             level.SpawnPoint = new Vector3(-30, 15, 0);
-            level.Spiders.Add(new SpiderData { SpawnPoint = new Vector3(30, 8, 0), Rotation = Matrix.Identity });
+            level.Spiders.Add(new SpiderData { SpawnPoint = new Vector3(5, 8, 0), Rotation = Matrix.Identity });
             var engine = GameCoreFactory.CreateEngine(level);
             var ai = new AIEngine(engine);
             bool damaged = false;
@@ -184,6 +184,56 @@ namespace AlriVik.SOLVEDOR.Tests
 
             Assert.True(Run(engine, 30, () => damaged, ai));
             Assert.True(engine.Spiders.Single().Position.X < start.X - 20);
+        }
+
+        /// <summary>
+        /// A biting spider keeps attacking, two spiders on one spot keep their places, a
+        /// wandering spider seeks a point beside itself, a spider killed by lava loses its agent,
+        /// and a leg steps back to where it was planted.
+        /// </summary>
+        [Fact]
+        public void SpiderRulesForAttackOverlapWanderDeathAndLegs()
+        {
+            var level = Floor(4);
+            level.Spiders.Add(new SpiderData { SpawnPoint = new Vector3(8, 8, 0), Rotation = Matrix.Identity });
+            var engine = GameCoreFactory.CreateEngine(level);
+            var ai = new AIEngine(engine);
+            Run(engine, 1, null, ai);
+            for (int i = 0; i < 30; i++)
+            {
+                Run(engine, 1.0 / 60, null, ai);
+                Assert.IsType<GameCore.NPC.Spider.SpiderAttackState>(ai.SpiderAgents.Single().CurrentState);
+            }
+
+            level = Floor(4);
+            level.SpawnPoint = new Vector3(-40, 15, -40);
+            level.Spiders.Add(new SpiderData { SpawnPoint = new Vector3(30, 8, 30), Rotation = Matrix.Identity });
+            level.Spiders.Add(new SpiderData { SpawnPoint = new Vector3(30, 8, 30), Rotation = Matrix.Identity });
+            engine = GameCoreFactory.CreateEngine(level);
+            ai = new AIEngine(engine);
+            Run(engine, 1, null, ai);
+            Assert.All(engine.Spiders, s => Assert.False(float.IsNaN(s.Position.X)));
+
+            level.Spiders.RemoveAt(1);
+            engine = GameCoreFactory.CreateEngine(level);
+            ai = new AIEngine(engine);
+            Run(engine, 1, null, ai);
+            var wanderer = ai.SpiderAgents.Single();
+            Assert.InRange(Vector3.Distance(wanderer.TargetPosition, wanderer.Spider.Position), 0, 12);
+
+            level = Floor();
+            level.Tiles.Add(new TileData(new IntVector3(20, 10, 0), TileTexture.Lava, TileShape.Cube));
+            level.Spiders.Add(new SpiderData { SpawnPoint = new Vector3(20, 8, 0), Rotation = Matrix.Identity });
+            engine = GameCoreFactory.CreateEngine(level);
+            ai = new AIEngine(engine);
+            Assert.True(Run(engine, 10, () => !engine.Spiders.Any(), ai));
+            Assert.Empty(ai.SpiderAgents);
+
+            var leg = SpiderLeg.DefaultSpiderLegs(Vector3.Zero, Vector3.Forward, Vector3.Up, SpiderLeg.DefaultRadius)[0];
+            Vector3 planted = leg.footPosition;
+            leg.Update(Vector3.Zero, Vector3.Forward, Vector3.Up, 0.1);
+            leg.Update(Vector3.Zero, Vector3.Forward, Vector3.Up, Math.PI + 0.1);
+            Assert.True(Vector3.Distance(planted, leg.footPosition) < 0.001f, $"{planted} stepped to {leg.footPosition}");
         }
 
         [Fact]

@@ -87,7 +87,7 @@ namespace AlriVik.SOLVEDOR.GameCore
                 {
                     // The step target is fixed once, when the leg's half-cycle begins.
                     this.prevPosition = footPosition;
-                    this.nextPosition = positionFor(position, forward, Vector3.Cross(forward, up), this.basicRadius,
+                    this.nextPosition = positionFor(position, forward, Vector3.Cross(up, forward), this.basicRadius,
                         this.basicAngle);
                     this.stheta = theta;
                     this.active = true;

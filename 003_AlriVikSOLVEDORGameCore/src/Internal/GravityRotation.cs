@@ -156,6 +156,7 @@ namespace AlriVik.SOLVEDOR.GameCore.Internal
 				throw new InvalidOperationException();
 			}
       
+			this.startRotation = currentRotation;
 			this.startQ = Quaternion.CreateFromRotationMatrix(currentRotation);
 			// The new rotation is composed onto the current orientation, so turns accumulate.
 			this.endQ = startQ * rotation;

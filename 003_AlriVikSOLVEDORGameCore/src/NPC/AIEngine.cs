@@ -114,13 +114,13 @@ namespace AlriVik.SOLVEDOR.GameCore.NPC
 
         private void RemoveSpider(object sender, EventArgs args)
         {
-            // Each agent is compared against the event arguments and the first match is removed;
-            // at most one agent goes per event.
+            // Each agent's spider is compared against the removed spider and the first match is
+            // removed; at most one agent goes per event.
             var tile = (ItemRemovedEventArgs<ISpider>) args;
 
             for (int i = 0; i < spiderAgents.Count; i++)
             {
-                if (spiderAgents[i].Equals(tile))
+                if (spiderAgents[i].Spider.Equals(tile.Item))
                 {
                     this.spiderAgents.RemoveAt(i);
                     break;

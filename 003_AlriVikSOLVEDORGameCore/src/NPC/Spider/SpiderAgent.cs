@@ -209,7 +209,9 @@ namespace AlriVik.SOLVEDOR.GameCore.NPC.Spider
                 var otherSpider = agent.spider;
                 var repulsion = this.spider.Position - otherSpider.Position;
                 // Each neighbour pushes away with strength 1/distance, so closer spiders push
-                // harder.
+                // harder; one at the very same place gives no direction and is passed over.
+                if (repulsion == Vector3.Zero)
+                    continue;
                 repulsionVector += (Vector3.Normalize(repulsion) / repulsion.Length());
             }
 

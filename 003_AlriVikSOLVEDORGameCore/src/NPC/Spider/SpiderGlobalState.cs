@@ -33,7 +33,7 @@ namespace AlriVik.SOLVEDOR.GameCore.NPC.Spider
             {
                 agent.ChangeState(new SpiderAttackState(agent));
             }
-            else if (agent.PlayerIsVisible() && !(agent.CurrentState is SpiderChaseState))
+            else if (!agent.PlayerIsSensible() && agent.PlayerIsVisible() && !(agent.CurrentState is SpiderChaseState))
             {
                 agent.ChangeState(new SpiderChaseState(agent));
             }

@@ -29,14 +29,14 @@ namespace AlriVik.SOLVEDOR.GameCore.NPC.Spider
 
         public override void Execute()
         {
-            Vector3 targetPosition = agent.TargetPosition;
+            Vector3 targetPosition = agent.TargetPosition - agent.Spider.Position;
             Vector3 jitterVector = new Vector3(RandomClamped(), RandomClamped(), RandomClamped());
             targetPosition += jitterVector;
-            // After the jitter, the target is rescaled to length wanderRadius (10).
+            // After the jitter, the target is rescaled to wanderRadius (10) from the spider.
             targetPosition.Normalize();
             targetPosition *= wanderRadius;
 
-            agent.TargetPosition = targetPosition;
+            agent.TargetPosition = agent.Spider.Position + targetPosition;
         }
 
         public override void Exit()
