@@ -736,8 +736,8 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
         }
 
         /// <summary>
-        /// Moves each bullet up to Speed × 0.017 and stops it at the nearest hit. Portals take
-        /// priority, then triangles, then spheres.
+        /// Moves each bullet up to Speed × 0.017 and stops it at the nearest hit. At the same
+        /// distance a portal goes before a triangle, and a sphere before both.
         /// </summary>
         private void UpdateBullets() {
             // Hit events are queued and run after the loops. A handler can then add or remove
@@ -794,6 +794,8 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
                     if (result != null && result.Value <= minDist && result.Value > 0) {
                         sphere = e;
                         minDist = result.Value;
+                        p1 = null;
+                        tri = null;
                     }
                 }
 
@@ -1228,8 +1230,7 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
             /// 0.1.
             /// </summary>
             private void RefreshVelocityMultiplier() {
-                float a = moveSpeed * MathHelper.Clamp(velocityControl, 0.01f, 0.99f);
-                velocityMultiplier = (moveSpeed - a) / moveSpeed;
+                velocityMultiplier = 1 - MathHelper.Clamp(velocityControl, 0.01f, 0.99f);
             }
 
             /// <summary>
@@ -1725,7 +1726,8 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
             Ray sphereRay = new Ray(ray.Position / ellipsoid.Radius, Vector3.Normalize(ray.Direction / ellipsoid.Radius));
             float? result = sphere.Intersects(sphereRay);
 
-            if (result != null) {
+            // The direction's length is the range, as for triangles.
+            if (result != null && result.Value * ellipsoid.Radius <= ray.Direction.Length()) {
                 Vector3 point = sphereRay.Position + sphereRay.Direction * result.Value;
                 RayCollisionResult<IPhysicsSphere> res = default(RayCollisionResult<IPhysicsSphere>);
                 res.CollisionObject = ellipsoid;
