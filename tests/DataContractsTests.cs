@@ -35,6 +35,15 @@ namespace AlriVik.SOLVEDOR.Tests
         }
 
         [Fact]
+        public void ALevelWithNoSolidFacesHasItsKillZoneAroundTheSpawnPoint()
+        {
+            var level = new LevelData { SpawnPoint = new Vector3(0, 20, 0) };
+            level.Tiles.Add(new TileData(new IntVector3(0, 0, 0), TileTexture.Lava, TileShape.Cube));
+
+            Assert.Equal(new BoundingBox(new Vector3(-300, -280, -300), new Vector3(300, 320, 300)), level.GetKillZone());
+        }
+
+        [Fact]
         public void RampHasFiveFaces()
         {
             var ramp = LevelData.GetTriangles(new[] { new TileData(new IntVector3(0, 0, 0), TileTexture.Metal, TileShape.Ramp) }).ToList();

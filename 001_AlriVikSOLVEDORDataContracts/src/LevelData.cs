@@ -94,19 +94,20 @@ namespace AlriVik.SOLVEDOR.DataContracts
         }
 
         /// <summary>
-        /// The tile bounds, or the spawn point when there are no tiles, grown by 300 on every side;
-        /// leaving this box counts as falling out of the level.
+        /// The bounds of the tiles' collision faces, or the spawn point when there are none, grown
+        /// by 300 on every side; leaving this box counts as falling out of the level.
         /// </summary>
         public BoundingBox GetKillZone()
         {
             BoundingBox levelDimensions;
-            if (Tiles.Count == 0)
+            var points = GetCollisionTriangles().SelectMany((p) => new Vector3[]{p.P1, p.P2, p.P3}).ToList();
+            if (points.Count == 0)
             {
                 levelDimensions = new BoundingBox(SpawnPoint, SpawnPoint);
             }
             else
             {
-                levelDimensions = BoundingBox.CreateFromPoints(GetCollisionTriangles().SelectMany((p) => new Vector3[]{p.P1, p.P2, p.P3}));
+                levelDimensions = BoundingBox.CreateFromPoints(points);
             }
             levelDimensions.Min -= new Vector3(KILL_ZONE_EXPAND_SIZE);
             levelDimensions.Max += new Vector3(KILL_ZONE_EXPAND_SIZE);
