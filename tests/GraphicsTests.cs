@@ -71,6 +71,27 @@ namespace AlriVik.SOLVEDOR.Tests
             });
         }
 
+        [Fact]
+        public void EachPaintingFaceNarrowsTheCursorToItsOwnSide()
+        {
+            window.Run(game =>
+            {
+                var graphics = new GraphicsEngine(new GameLevelEditor("test", new LevelData()), new ContentManager(game.Services), game.GraphicsDevice);
+                var cursor = new LevelEditorCursor(graphics, Vector3.Zero, new Vector3(10), Quaternion.Identity, new LevelEditorCamera());
+                foreach (var (face, opposite) in new[] { (LevelEditorCursor.PaintingFaces.FRONT, LevelEditorCursor.PaintingFaces.BACK),
+                    (LevelEditorCursor.PaintingFaces.TOP, LevelEditorCursor.PaintingFaces.BOTTOM), (LevelEditorCursor.PaintingFaces.LEFT, LevelEditorCursor.PaintingFaces.RIGHT) })
+                {
+                    cursor.PaintingFace = face;
+                    BoundingBox one = cursor.Marker.bbox;
+                    cursor.PaintingFace = opposite;
+                    BoundingBox other = cursor.Marker.bbox;
+                    Vector3 between = (one.Min + one.Max + other.Min + other.Max) / 4;
+                    Assert.NotEqual(one, other);
+                    Assert.True(between.Length() < 0.001f, $"{face} {one} and {opposite} {other}");
+                }
+            });
+        }
+
         /// <summary>
         /// A level with every kind of thing the renderer draws.
         /// </summary>

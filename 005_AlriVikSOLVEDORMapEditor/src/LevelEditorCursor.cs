@@ -42,7 +42,7 @@ namespace AlriVik.SOLVEDOR.MapEditor {
             }
         }
 
-        // Flattens the box between p1 and p2 into a thin slab around the face at p1
+        // Flattens the box between p1 (its maximum) and p2 into a thin slab around its face on the axis side
         private void NarrowOnAxis(ref Vector3 p1, ref Vector3 p2, Vector3 axis) {
             // Calls itself with the points and axis swapped when the axis has a negative
             // component, so the code below always treats p1 as the outer face.
@@ -83,19 +83,19 @@ namespace AlriVik.SOLVEDOR.MapEditor {
                     NarrowOnAxis(ref marker.bbox.Max, ref marker.bbox.Min, -camera.Forward);
                     break;
                 case PaintingFaces.BACK:
-                    NarrowOnAxis(ref marker.bbox.Min, ref marker.bbox.Max, camera.Forward);
+                    NarrowOnAxis(ref marker.bbox.Max, ref marker.bbox.Min, camera.Forward);
                     break;
                 case PaintingFaces.TOP:
                     NarrowOnAxis(ref marker.bbox.Max, ref marker.bbox.Min, -camera.Down);
                     break;
                 case PaintingFaces.BOTTOM:
-                    NarrowOnAxis(ref marker.bbox.Min, ref marker.bbox.Max, camera.Down);
+                    NarrowOnAxis(ref marker.bbox.Max, ref marker.bbox.Min, camera.Down);
                     break;
                 case PaintingFaces.LEFT:
                     NarrowOnAxis(ref marker.bbox.Max, ref marker.bbox.Min, Vector3.Cross(camera.Down, camera.Forward));
                     break;
                 case PaintingFaces.RIGHT:
-                    NarrowOnAxis(ref marker.bbox.Min, ref marker.bbox.Max, Vector3.Cross(camera.Forward, camera.Down));
+                    NarrowOnAxis(ref marker.bbox.Max, ref marker.bbox.Min, Vector3.Cross(camera.Forward, camera.Down));
                     break;
             }
         }
@@ -124,10 +124,10 @@ namespace AlriVik.SOLVEDOR.MapEditor {
             get { return size; }
             set {
                 size = value;
-                // Only the full box is rebuilt here. A painting face is applied again only on the
-                // next UpdateMarkerBounds call.
+                // The full box is rebuilt, then narrowed again to the painting face.
                 marker.bbox.Min = position - size * 0.5f - markBorder;
                 marker.bbox.Max = position + size * 0.5f + markBorder;
+                UpdateMarkerBounds();
             }
         }
 
