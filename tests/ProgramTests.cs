@@ -67,9 +67,7 @@ namespace AlriVik.SOLVEDOR.Tests
             program.ToMainMenu();
             program.Choose("Level Editor");
             program.Choose("New Level");
-            if (program.Top is LevelEditorNewScreen)
-                program.Press(Keys.Enter);
-            program.Frames(30);
+            Assert.IsType<LevelEditorScreen>(program.Top);
             program.Press(Keys.Escape);
             program.Frames(30);
             var pause = Assert.IsType<LevelEditorPauseScreen>(program.Top);
