@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using AlriVik.SOLVEDOR.Framework;
 
 namespace AlriVik.SOLVEDOR.DataContracts
 {

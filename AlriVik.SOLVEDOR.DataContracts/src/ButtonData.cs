@@ -92,8 +92,8 @@ namespace AlriVik.SOLVEDOR.DataContracts
         {
             // The Down axis of the relative rotation says where gravity ends up; after clamping
             // each component is -1, 0 or 1.
-            IntVector3 vector = new IntVector3((Matrix.CreateFromQuaternion(rotateTo * Quaternion.Inverse(rotation))).Down);
-            // inaccurate precision, refix it again.
+            IntVector3 vector = new IntVector3(Matrix.CreateFromQuaternion(rotateTo * Quaternion.Inverse(rotation)).Down);
+            // Rounding can leave a component just past one; clamp it back.
             vector.Clamp(-1, 1);
             // Packs the three axes into one number with weights 16, 4 and 1 so that each
             // axis-aligned result is distinct; for example (1,0,0) gives 16 and (0,-1,0) gives -4.

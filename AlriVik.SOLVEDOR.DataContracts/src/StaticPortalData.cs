@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
-using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Content;
-using AlriVik.SOLVEDOR.Framework;
 
 namespace AlriVik.SOLVEDOR.DataContracts
 {

@@ -15,7 +15,7 @@ namespace AlriVik.SOLVEDOR.DataContracts
         private List<TileData> tiles = new List<TileData>();
         private List<ButtonData> buttons = new List<ButtonData>();
         private List<SpiderData> spiders = new List<SpiderData>();
-        private List<StaticPortalData> gravityPortals = new List<StaticPortalData>();
+        private List<StaticPortalData> staticPortals = new List<StaticPortalData>();
         private Vector3 spawnPoint = new Vector3();
         private BoundingBox endZone = new BoundingBox();
 
@@ -85,11 +85,11 @@ namespace AlriVik.SOLVEDOR.DataContracts
         {
             get
             {
-                return gravityPortals;
+                return staticPortals;
             }
             set
             {
-                gravityPortals = value;
+                staticPortals = value;
             }
         }
 

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using AlriVik.SOLVEDOR.Framework;
 
 namespace AlriVik.SOLVEDOR.DataContracts
@@ -32,7 +31,7 @@ namespace AlriVik.SOLVEDOR.DataContracts
         /// their faces.
         /// </summary>
         private static readonly IntVector3 size = new IntVector3(10);
-        private static readonly int hs = 5;
+        private static readonly int halfSize = 5;
 
         private IntVector3 translation = new IntVector3();
         private TileTexture texture = TileTexture.Metal;
