@@ -69,56 +69,56 @@ namespace AlriVik.SOLVEDOR.Framework
             // edge or to one of the edge's end corners. A point inside all edges is returned
             // unchanged, which is the closest point only when it already lies in the plane, as it
             // does when called from Intersects.
-            var edgeNormal = P2 - P1;
-            var edgePointNormal = P3 - P1;
+            var edge1 = P2 - P1;
+            var toCorner1 = P3 - P1;
 
             // Check if P is in vertex region outside A
-            var pointVector = point - P1;
-            var d1 = Vector3.Dot(edgePointNormal, edgeNormal) / edgeNormal.LengthSquared() * edgeNormal;
-            var edgePointVector = edgePointNormal - d1;
-            var dpoint = Vector3.Dot(pointVector, edgePointVector);
-            if (dpoint < 0)
+            var fromP1 = point - P1;
+            var alongEdge1 = Vector3.Dot(toCorner1, edge1) / edge1.LengthSquared() * edge1;
+            var inward1 = toCorner1 - alongEdge1;
+            var depth1 = Vector3.Dot(fromP1, inward1);
+            if (depth1 < 0)
             {
-                var d3 = Vector3.Dot(pointVector, edgeNormal) / edgeNormal.LengthSquared();
-                if (d3 <= 0) return P1;
-                else if (d3 >= 1) return P2;
+                var t1 = Vector3.Dot(fromP1, edge1) / edge1.LengthSquared();
+                if (t1 <= 0) return P1;
+                else if (t1 >= 1) return P2;
                 // Removes the component across the edge, leaving the point on the edge line.
-                return point - dpoint * edgePointVector / edgePointVector.LengthSquared();
+                return point - depth1 * inward1 / inward1.LengthSquared();
             }
 
             // Check if P in vertex region outside B
-            var normalOpposite = P3 - P2;
-            var edgeOpposite = P1 - P2;
-            var oppositePointVector = point - P2;
-            var d4 = Vector3.Dot(edgeOpposite, normalOpposite) / normalOpposite.LengthSquared() * normalOpposite;
-            var edgeOppositeVector = edgeOpposite - d4;
-            var doppo = Vector3.Dot(oppositePointVector, edgeOppositeVector);
-            if (doppo < 0)
+            var edge2 = P3 - P2;
+            var toCorner2 = P1 - P2;
+            var fromP2 = point - P2;
+            var alongEdge2 = Vector3.Dot(toCorner2, edge2) / edge2.LengthSquared() * edge2;
+            var inward2 = toCorner2 - alongEdge2;
+            var depth2 = Vector3.Dot(fromP2, inward2);
+            if (depth2 < 0)
             {
-                var d6 = Vector3.Dot(oppositePointVector, normalOpposite) / normalOpposite.LengthSquared();
-                if (d6 <= 0)
+                var t2 = Vector3.Dot(fromP2, edge2) / edge2.LengthSquared();
+                if (t2 <= 0)
                     return P2;
-                else if (d6 >= 1)
+                else if (t2 >= 1)
                     return P3;
-                return point - doppo * edgeOppositeVector / edgeOppositeVector.LengthSquared();
+                return point - depth2 * inward2 / inward2.LengthSquared();
             }
 
             // Check if P in vertex region outside C
-            var normalSide = P1 - P3;
-            var edgeSide = P2 - P3;
-            var pointSideVector = point - P3;
-            var d7 = Vector3.Dot(edgeSide, normalSide) / normalSide.LengthSquared() * normalSide;
-            var edgeSideVector = edgeSide - d7;
-            var dside = Vector3.Dot(pointSideVector, edgeSideVector);
-            if (dside < 0)
+            var edge3 = P1 - P3;
+            var toCorner3 = P2 - P3;
+            var fromP3 = point - P3;
+            var alongEdge3 = Vector3.Dot(toCorner3, edge3) / edge3.LengthSquared() * edge3;
+            var inward3 = toCorner3 - alongEdge3;
+            var depth3 = Vector3.Dot(fromP3, inward3);
+            if (depth3 < 0)
             {
-                var d9 = Vector3.Dot(pointSideVector, normalSide) / normalSide.LengthSquared();
+                var t3 = Vector3.Dot(fromP3, edge3) / edge3.LengthSquared();
 
-                if (d9 <= 0)
+                if (t3 <= 0)
                     return P3;
-                else if (d9 >= 1)
+                else if (t3 >= 1)
                     return P1;
-                return point - dside * edgeSideVector / edgeSideVector.LengthSquared();
+                return point - depth3 * inward3 / inward3.LengthSquared();
             }
 
             // In face region

@@ -158,7 +158,7 @@ namespace AlriVik.SOLVEDOR.Framework.Graphics
         public void DrawTriangle(Vector3 p1, Vector2 t1, Vector3 p2, Vector2 t2, Vector3 p3, Vector2 t3, Color color)
         {
             if (hasBegun == false)
-                throw new InvalidOperationException("Begin must be called before AddVertex can be called.");
+                throw new InvalidOperationException("Begin must be called before DrawTriangle can be called.");
 
             // Flushes before the three writes so they never run past the array. vertexCount stays
             // a multiple of three.
