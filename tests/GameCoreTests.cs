@@ -143,7 +143,7 @@ namespace AlriVik.SOLVEDOR.Tests
 
             engine.ShootLeftPortal();
             Run(engine, 1);
-            engine.Player.HorizontalRotataion = MathHelper.Pi;
+            engine.Player.HorizontalRotation = MathHelper.Pi;
             engine.ShootRightPortal();
             Run(engine, 1);
 

@@ -329,7 +329,7 @@ namespace AlriVik.SOLVEDOR.MapEditor
             get { return Vector2.Zero; }
             set { }
         }
-        public float HorizontalRotataion
+        public float HorizontalRotation
         {
             get { return 0; }
             set { }

@@ -91,7 +91,7 @@ namespace AlriVik.SOLVEDOR.GameState.Control
 				move.Normalize();
 			}
 
-			player.MoveDirection = GameMath.Rotate(move, player.HorizontalRotataion);
+			player.MoveDirection = GameMath.Rotate(move, player.HorizontalRotation);
 			if (Facade.IsKeyPressed(Keys.Space) && player.IsOnGround)
 			{
 				player.Jump();
@@ -99,7 +99,7 @@ namespace AlriVik.SOLVEDOR.GameState.Control
 			if (centerCount > 4)
 			{
 				// 0.01 radians per pixel, so a 100-pixel move turns the view by 1 radian.
-				player.HorizontalRotataion -= (Facade.PreviousMousePosition.X - Facade.MousePosition.X) * 0.01f;
+				player.HorizontalRotation -= (Facade.PreviousMousePosition.X - Facade.MousePosition.X) * 0.01f;
 				player.VerticalRotation += (Facade.PreviousMousePosition.Y - Facade.MousePosition.Y) * 0.01f;
 			}
 			else
