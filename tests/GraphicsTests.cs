@@ -153,7 +153,7 @@ namespace AlriVik.SOLVEDOR.Tests
         [Fact]
         public void BeveledCubeFacesRingAnInnerFaceAndPointOut()
         {
-            var bounds = new IProceduralTexture.PrefferedBounds(0, 0, 0, 1, 1, 0, 1, 1);
+            var bounds = new IProceduralTexture.PreferredBounds(0, 0, 0, 1, 1, 0, 1, 1);
             var cube = GraphicsUtil.BeveledCube(new Vector3(-5), new Vector3(5), bounds, Color.Gray, Color.White, 0.1f, 0, uint.MaxValue);
             var top = GraphicsUtil.BeveledCube(new Vector3(-5), new Vector3(5), bounds, Color.Gray, Color.White, 0.1f, 0, 2);
             var ramp = GraphicsUtil.BeveledRamp(new Vector3(-5), new Vector3(5), bounds, Color.Gray, Color.White, 0.1f, 0, Quaternion.Identity, uint.MaxValue);

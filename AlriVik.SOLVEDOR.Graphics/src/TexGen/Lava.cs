@@ -1,8 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using AlriVik.SOLVEDOR.Graphics.TexGen.Noise;
-using AlriVik.SOLVEDOR.Framework.Graphics;
 
 
 namespace AlriVik.SOLVEDOR.Graphics.TexGen
@@ -41,7 +39,7 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
         const int SPEED = 1;
         int DIMENSION;
 
-        private bool initd = false;
+        private bool initialized = false;
 
         private Lava(GraphicsDevice g, int dim)
         {
@@ -51,8 +49,8 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
             Generate();
         }
 
-        private static PrefferedBounds pb = new PrefferedBounds(0, 0, 0, 1, 1, 0, 1, 1);
-        public override PrefferedBounds GetPreferredBounds()
+        private static PreferredBounds pb = new PreferredBounds(0, 0, 0, 1, 1, 0, 1, 1);
+        public override PreferredBounds GetPreferredBounds()
         {
             return pb;
         }
@@ -138,7 +136,7 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
         /// </summary>
         public override void  Update()
         {
-            initd = true;
+            initialized = true;
             graphicsDevice.SetRenderTarget(lavaTexture);
             graphicsDevice.Clear(Color.DarkRed);
             // Pixel space with y pointing down: (0,0) is the top-left texel. The camera at z = 1

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using AlriVik.SOLVEDOR.Framework.Graphics;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
@@ -81,9 +80,9 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
         /// <summary>
         /// Maps the quad corners to the full 0..1 range with no tiling.
         /// </summary>
-        static PrefferedBounds pb = new PrefferedBounds(0, 0, 0, 1, 1, 0, 1, 1);
+        static PreferredBounds pb = new PreferredBounds(0, 0, 0, 1, 1, 0, 1, 1);
 
-        public override PrefferedBounds GetPreferredBounds()
+        public override PreferredBounds GetPreferredBounds()
         {
             return pb;
         }

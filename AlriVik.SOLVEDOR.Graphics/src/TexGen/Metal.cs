@@ -11,7 +11,7 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
     /// </summary>
     class Metal : IProceduralTexture
     {
-        static PrefferedBounds pb = new PrefferedBounds(0.5f, -0.5f, 1.5f, 0.5f, -0.5f, 0.5f, 0.5f, 1.5f);
+        static PreferredBounds pb = new PreferredBounds(0.5f, -0.5f, 1.5f, 0.5f, -0.5f, 0.5f, 0.5f, 1.5f);
         GraphicsDevice graphicsDevice;
         RenderTarget2D texture;
 
@@ -89,7 +89,7 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
             generate();
         }
 
-        public override PrefferedBounds GetPreferredBounds()
+        public override PreferredBounds GetPreferredBounds()
         {
             return pb;
         }

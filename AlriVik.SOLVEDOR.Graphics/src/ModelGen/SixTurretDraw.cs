@@ -31,7 +31,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
         class InternalTurret
         {
             ISixSidedTurret turret;
-            public float pp;
+            public float previousPercent;
             public Random rand = new Random();
            
             public Vector3 angle = Vector3.Zero;
@@ -46,16 +46,16 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen
             {
                 // A rise in Percent since the last update marks progress within a cycle; each rise
                 // picks a new target orientation and keeps the old target as the start point.
-                if (turret.Percent > pp)
+                if (turret.Percent > previousPercent)
                 {
                     prevAngle = destAngle;
                     destAngle = GameMath.NextYawPitchRoll(rand);
                 }
 
-                pp = turret.Percent;
+                previousPercent = turret.Percent;
                 // Blends from destAngle toward prevAngle as Percent grows past 0.1; below 0.1 the
                 // weight is clamped to 0, so the turret sits exactly at destAngle.
-                angle = Vector3.Lerp(destAngle, prevAngle, Math.Max(pp - .1f, 0));
+                angle = Vector3.Lerp(destAngle, prevAngle, Math.Max(previousPercent - .1f, 0));
 
             }
         }

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using AlriVik.SOLVEDOR.Graphics.TexGen.Noise;
-using AlriVik.SOLVEDOR.Framework.Graphics;
 
 namespace AlriVik.SOLVEDOR.Graphics.TexGen
 {
@@ -65,8 +64,8 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
             if (texture.IsContentLost) generate();
         }
 
-        private static PrefferedBounds pb = new PrefferedBounds(0, 0, 0, 1, 1, 0, 1, 1);
-        public override PrefferedBounds GetPreferredBounds()
+        private static PreferredBounds pb = new PreferredBounds(0, 0, 0, 1, 1, 0, 1, 1);
+        public override PreferredBounds GetPreferredBounds()
         {
             return pb;
         }

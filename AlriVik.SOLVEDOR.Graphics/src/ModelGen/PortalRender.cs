@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using AlriVik.SOLVEDOR.Framework;
 using AlriVik.SOLVEDOR.GameState;
-using Microsoft.Xna.Framework.Input;
 using AlriVik.SOLVEDOR.GameCore;
 
 namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
@@ -95,7 +93,7 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
             }
 
             for (int i = 1; i < verts.Count; i++) {
-                inds.Add((short)0);
+                inds.Add(0);
                 inds.Add((short)i);
                 // Wraps the last rim vertex back to index 1, closing the fan: with 61 vertices, i
                 // = 60 gives 1 + 60 % 60 = 1.
@@ -770,9 +768,9 @@ namespace AlriVik.SOLVEDOR.Graphics.ModelGen {
             for (int i = 0; i < verts.Length; i++) {
                 // verts is shared by every portal end, and this loop overwrites its RGB each draw;
                 // only alpha is kept, so it is recomputed from alpha each time. The +25 lifts dark
-                // colours, and a channel above 230 wraps past 255 in the byte sum.
+                // colours; the sum is an int, so a channel above 230 is clamped at 255.
                 float alpha = (verts[i].Color.A / 255.0f);
-                verts[i].Color = new Color((byte)(color.R * alpha) + (byte)25, (byte)(color.G * alpha) + (byte)25, (byte)(color.B * alpha) + (byte)25, verts[i].Color.A);
+                verts[i].Color = new Color((byte)(color.R * alpha) + 25, (byte)(color.G * alpha) + 25, (byte)(color.B * alpha) + 25, verts[i].Color.A);
             }
             RasterizerState cachedRast = g.RasterizerState;
             g.RasterizerState = RasterizerState.CullNone;

@@ -15,7 +15,7 @@ namespace AlriVik.SOLVEDOR.Graphics
     {
         private static readonly Color defFaceColor = Color.White;
         private static readonly Color defBorderColor = new Color(128, 128, 128);
-        private SamplerState dsamp;
+        private SamplerState savedSampler;
 
         public IProceduralTexture texture;
         public Color faceColor = defFaceColor;
@@ -82,7 +82,7 @@ namespace AlriVik.SOLVEDOR.Graphics
             {
                 // The current sampler is saved so End can put it back after this type's wrapped
                 // sampling.
-                dsamp = device.SamplerStates[0];
+                savedSampler = device.SamplerStates[0];
                 device.SamplerStates[0] = SamplerState.LinearWrap;
                 effect.DirectionalLight0.DiffuseColor = diffuse.ToVector3();
                 effect.DirectionalLight1.DiffuseColor = diffuse.ToVector3();
@@ -122,7 +122,7 @@ namespace AlriVik.SOLVEDOR.Graphics
             // Restores the sampler saved in Begin, falling back to linear clamp when none was
             // saved; shader types never changed it, so they restore nothing.
             if (shader == null)
-                device.SamplerStates[0] = dsamp == null ? SamplerState.LinearClamp : dsamp;
+                device.SamplerStates[0] = savedSampler == null ? SamplerState.LinearClamp : savedSampler;
 
         }
 

@@ -4,20 +4,20 @@ using Microsoft.Xna.Framework.Graphics;
 namespace AlriVik.SOLVEDOR.Graphics.TexGen
 {
     /// <summary>
-    /// Placeholder surface for the rotating turret tile: a single brown texel, so any texture
-    /// coordinates sample the same colour.
+    /// Placeholder surface for the six-sided turret tile: a single black texel, so the whole face
+    /// samples one colour.
     /// </summary>
-    class RotatingTurret : IProceduralTexture
+    class SixSidedTurret : IProceduralTexture
     {
         readonly GraphicsDevice graphicsDevice;
         readonly Texture2D texture;
-        static RotatingTurret staticInstance;
+        static SixSidedTurret staticInstance;
 
-        private RotatingTurret(GraphicsDevice graphicsDevice)
+    	private SixSidedTurret(GraphicsDevice graphicsDevice)
         {
             this.graphicsDevice = graphicsDevice;
             this.texture = new Texture2D(graphicsDevice, 1, 1);
-            texture.SetData(new Color[] { Color.Brown });
+            texture.SetData(new Color[] { Color.Black });
     	}
 
         public override Texture2D GetTexture()
@@ -25,9 +25,9 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
             return texture;
         }
 
-        public override PrefferedBounds GetPreferredBounds()
+        public override PreferredBounds GetPreferredBounds()
         {
-            return new PrefferedBounds(0, 0, 0, 0, 0, 0, 0, 0);
+            return new PreferredBounds(0, 0, 0, 0, 0, 0, 0, 0);
         }
 
         
@@ -38,7 +38,7 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
         public static IProceduralTexture GetInstance(GraphicsDevice g)
         {
             if (staticInstance == null)
-                staticInstance = new RotatingTurret(g);
+                staticInstance = new SixSidedTurret(g);
 
             return staticInstance;
         }

@@ -68,8 +68,8 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
             generate();
         }
 
-        private static PrefferedBounds pb = new PrefferedBounds(0.5f, -0.5f, 1.5f, 0.5f, -0.5f, 0.5f, 0.5f, 1.5f);
-        public override PrefferedBounds GetPreferredBounds()
+        private static PreferredBounds pb = new PreferredBounds(0.5f, -0.5f, 1.5f, 0.5f, -0.5f, 0.5f, 0.5f, 1.5f);
+        public override PreferredBounds GetPreferredBounds()
         {
             return pb;
         }

@@ -9,7 +9,7 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
     abstract class IProceduralTexture
     {
         public abstract Texture2D GetTexture();
-        public abstract PrefferedBounds GetPreferredBounds();
+        public abstract PreferredBounds GetPreferredBounds();
 
         public virtual void Update() { }
 
@@ -17,8 +17,8 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
         /// Texture coordinates for the four corners of a quad, named by corner: tex00, tex01,
         /// tex10, tex11.
         /// </summary>
-        public class PrefferedBounds{
-            public PrefferedBounds(float x1, float y1, float x2, float y2, float x3, float y3, float x4, float y4){
+        public class PreferredBounds{
+            public PreferredBounds(float x1, float y1, float x2, float y2, float x3, float y3, float x4, float y4){
                 tex00 = new Microsoft.Xna.Framework.Vector2(x1, y1);
                 tex01 = new Microsoft.Xna.Framework.Vector2(x2, y2);
                 tex10 = new Microsoft.Xna.Framework.Vector2(x3, y3);

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using AlriVik.SOLVEDOR.Framework.Graphics;
 
 
 namespace AlriVik.SOLVEDOR.Graphics.TexGen
@@ -25,10 +24,10 @@ namespace AlriVik.SOLVEDOR.Graphics.TexGen
             return texture;
         }
 
-        public override PrefferedBounds GetPreferredBounds()
+        public override PreferredBounds GetPreferredBounds()
         {
             // All-zero bounds, because a single-colour texture has no tiling to describe.
-            return new PrefferedBounds(0,0,0,0,0,0,0,0);
+            return new PreferredBounds(0,0,0,0,0,0,0,0);
         }
 
         private static Rubber staticInstance = null;

@@ -73,12 +73,12 @@ namespace AlriVik.SOLVEDOR.Graphics
             return inds.Select(i => (short)(i + offset)).ToArray();
         }
 
-        public static ModelColorNormalTexture BeveledCube(Vector3 min, Vector3 max, IProceduralTexture.PrefferedBounds bounds, Color borderColor, Color faceColor, float bevelAmount, float bevelRaise, uint faceMask)
+        public static ModelColorNormalTexture BeveledCube(Vector3 min, Vector3 max, IProceduralTexture.PreferredBounds bounds, Color borderColor, Color faceColor, float bevelAmount, float bevelRaise, uint faceMask)
         {
             return Beveled(cubeFaces, min, max, Quaternion.Identity, bounds, borderColor, faceColor, bevelAmount, bevelRaise, faceMask);
         }
 
-        public static ModelColorNormalTexture BeveledRamp(Vector3 min, Vector3 max, IProceduralTexture.PrefferedBounds bounds, Color borderColor, Color faceColor, float bevelAmount, float bevelRaise, Quaternion orientation, uint faceMask)
+        public static ModelColorNormalTexture BeveledRamp(Vector3 min, Vector3 max, IProceduralTexture.PreferredBounds bounds, Color borderColor, Color faceColor, float bevelAmount, float bevelRaise, Quaternion orientation, uint faceMask)
         {
             return Beveled(rampFaces, min, max, orientation, bounds, borderColor, faceColor, bevelAmount, bevelRaise, faceMask);
         }
@@ -89,7 +89,7 @@ namespace AlriVik.SOLVEDOR.Graphics
         /// border in borderColor. Texture coordinates run tex00, tex01, tex11, tex10 around the
         /// corners.
         /// </summary>
-        private static ModelColorNormalTexture Beveled(Vector3[][] faces, Vector3 min, Vector3 max, Quaternion orientation, IProceduralTexture.PrefferedBounds bounds, Color borderColor, Color faceColor, float bevelAmount, float bevelRaise, uint faceMask)
+        private static ModelColorNormalTexture Beveled(Vector3[][] faces, Vector3 min, Vector3 max, Quaternion orientation, IProceduralTexture.PreferredBounds bounds, Color borderColor, Color faceColor, float bevelAmount, float bevelRaise, uint faceMask)
         {
             var verts = new List<VertexPositionColorNormalTexture>();
             var inds = new List<short>();
