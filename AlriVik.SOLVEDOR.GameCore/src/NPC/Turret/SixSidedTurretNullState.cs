@@ -1,4 +1,3 @@
-
 namespace AlriVik.SOLVEDOR.GameCore.NPC.Turret
 {
     /// <summary>
