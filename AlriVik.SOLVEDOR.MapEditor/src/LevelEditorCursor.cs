@@ -1,9 +1,5 @@
-using System;
-using System.Linq;
 using AlriVik.SOLVEDOR.Framework;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Graphics;
 using AlriVik.SOLVEDOR.Graphics;
 
 namespace AlriVik.SOLVEDOR.MapEditor {

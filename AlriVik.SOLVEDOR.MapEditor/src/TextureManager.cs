@@ -12,7 +12,7 @@ namespace AlriVik.SOLVEDOR.MapEditor {
             }
         }
 
-        public TexInfo[] texture;
+        public TexInfo[] textures;
 
         /// <summary>
         /// Builds one entry per TileTexture member, in enum order.
@@ -20,11 +20,11 @@ namespace AlriVik.SOLVEDOR.MapEditor {
         public TextureManager() {
             string[] names = Enum.GetNames(typeof(TileTexture));
             Array values = Enum.GetValues(typeof(TileTexture));
-            texture = new TexInfo[values.Length];
+            textures = new TexInfo[values.Length];
             // GetNames and GetValues both list members in ascending value order, so index i pairs
             // each name with its value.
             for (int i = 0; i < names.Length; i++) {
-                texture[i] = new TexInfo(names[i], (TileTexture)values.GetValue(i));
+                textures[i] = new TexInfo(names[i], (TileTexture)values.GetValue(i));
             }
         }
 

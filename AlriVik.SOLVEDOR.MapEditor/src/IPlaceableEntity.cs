@@ -1,10 +1,3 @@
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
-
-using AlriVik.SOLVEDOR.Framework;
-using AlriVik.SOLVEDOR.GameCore;
-using AlriVik.SOLVEDOR.DataContracts;
-
 namespace AlriVik.SOLVEDOR.MapEditor
 {
     /// <summary>

@@ -3,11 +3,6 @@ using System;
 using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Media;
 using AlriVik.SOLVEDOR.GameCore;
 using AlriVik.SOLVEDOR.Framework;
 using AlriVik.SOLVEDOR.DataContracts;
@@ -492,7 +487,7 @@ namespace AlriVik.SOLVEDOR.MapEditor
 			{
 				// The texture index only moves for entities that use textures, and it wraps the
 				// same way as the entity index.
-				textureIndex = (reverse ? textureIndex + tileTextures.texture.Length - 1 : textureIndex + 1) % tileTextures.texture.Length;
+				textureIndex = (reverse ? textureIndex + tileTextures.textures.Length - 1 : textureIndex + 1) % tileTextures.textures.Length;
 			}
 		}
 
@@ -653,7 +648,7 @@ namespace AlriVik.SOLVEDOR.MapEditor
 			get { return this.levelName; }
 		}
 
-		private TileTexture tileTexture { get { return tileTextures.texture[textureIndex].texture; } }
+		private TileTexture tileTexture { get { return tileTextures.textures[textureIndex].texture; } }
 
 		private Vector3 spawnPoint
 		{

@@ -1,13 +1,9 @@
 using System;
 
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Input;
 
 using AlriVik.SOLVEDOR.GameCore;
 using AlriVik.SOLVEDOR.DataContracts;
-using AlriVik.SOLVEDOR.Graphics;
 using AlriVik.SOLVEDOR.Framework;
 
 namespace AlriVik.SOLVEDOR.MapEditor
