@@ -1,6 +1,4 @@
 using AlriVik.SOLVEDOR.Physics.Internal;
-using Microsoft.Xna.Framework;
-using AlriVik.SOLVEDOR.Framework;
 
 namespace AlriVik.SOLVEDOR.Physics
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using AlriVik.SOLVEDOR.Framework;
 
 
@@ -432,7 +431,7 @@ namespace AlriVik.SOLVEDOR.Physics.Internal
             return false;
         }
 
-        public void Foreach(Action<T> action)
+        public void ForEach(Action<T> action)
         {
             if (action == null)
             {

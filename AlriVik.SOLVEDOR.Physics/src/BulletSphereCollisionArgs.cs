@@ -12,7 +12,7 @@ namespace AlriVik.SOLVEDOR.Physics
     {
         private readonly IPhysicsBullet bullet;
         private readonly IPhysicsSphere sphere;
-        private readonly Vector3 contantPoint;
+        private readonly Vector3 contactPoint;
 
 
         #region Properties
@@ -24,18 +24,18 @@ namespace AlriVik.SOLVEDOR.Physics
         /// <summary>
         /// The point where the bullet met the sphere.
         /// </summary>
-        public Vector3 ContantPoint => contantPoint;
+        public Vector3 ContactPoint => contactPoint;
 
         #endregion Properties
 
 
         #region Constructors
 
-        public BulletSphereCollisionArgs(IPhysicsBullet bullet, IPhysicsSphere sphere, Vector3 contantPoint)
+        public BulletSphereCollisionArgs(IPhysicsBullet bullet, IPhysicsSphere sphere, Vector3 contactPoint)
         {
             this.bullet = bullet;
             this.sphere = sphere;
-            this.contantPoint = contantPoint;
+            this.contactPoint = contactPoint;
         }
 
         #endregion Constructors

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 
-using AlriVik.SOLVEDOR.Framework;
 
 
 

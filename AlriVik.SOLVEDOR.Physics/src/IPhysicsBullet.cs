@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 
-using AlriVik.SOLVEDOR.Framework;
 
 
 

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 
-using AlriVik.SOLVEDOR.Framework;
 
 
 
@@ -19,7 +18,7 @@ namespace AlriVik.SOLVEDOR.Physics
 
         float Bounciness { get; set; }
 
-        float VelocityMultiplyer { get; set; }
+        float VelocityMultiplier { get; set; }
 
         Vector3 Velocity { get; set; }
 

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using AlriVik.SOLVEDOR.Framework;
 
 namespace AlriVik.SOLVEDOR.Physics
 {
@@ -12,7 +11,7 @@ namespace AlriVik.SOLVEDOR.Physics
     {
         private readonly IPhysicsBullet bullet;
         private readonly IPhysicsTriangle triangle;
-        private readonly Vector3 contantPoint;
+        private readonly Vector3 contactPoint;
 
         public IPhysicsBullet Bullet
         {
@@ -28,16 +27,16 @@ namespace AlriVik.SOLVEDOR.Physics
         /// The name is spelled "Contant" in both field and property, and callers bind to it as
         /// spelled.
         /// </summary>
-        public Vector3 ContantPoint
+        public Vector3 ContactPoint
         {
-            get { return contantPoint; }
+            get { return contactPoint; }
         }
 
-        public BulletTriangleCollisionArgs(IPhysicsBullet bullet, IPhysicsTriangle triangle, Vector3 contantPoint)
+        public BulletTriangleCollisionArgs(IPhysicsBullet bullet, IPhysicsTriangle triangle, Vector3 contactPoint)
         {
             this.bullet = bullet;
             this.triangle = triangle;
-            this.contantPoint = contantPoint;
+            this.contactPoint = contactPoint;
         }
     }
 }

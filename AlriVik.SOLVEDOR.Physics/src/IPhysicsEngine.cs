@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 using AlriVik.SOLVEDOR.Framework;
 
@@ -38,7 +37,7 @@ namespace AlriVik.SOLVEDOR.Physics
         /// Creates a sphere body, listed in Ellipsoids, from the given center, radius and body
         /// settings.
         /// </summary>
-        IPhysicsSphere AddEllipsoid(Vector3 center, float radius, float mass, float bounciness, float velocityMultiplyer);
+        IPhysicsSphere AddEllipsoid(Vector3 center, float radius, float mass, float bounciness, float velocityMultiplier);
 
         bool RemoveEllipsoid(IPhysicsSphere ellipsoid);
 

@@ -21,12 +21,12 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
         /// sin(45°) ≈ 0.707. A contact normal counts as ground when it lies within 45° of the
         /// sphere's own up axis.
         /// </summary>
-        private static readonly float floorThreshHold = (float) Math.Sin(MathHelper.ToRadians(45));
+        private static readonly float floorThreshold = (float) Math.Sin(MathHelper.ToRadians(45));
 
         private readonly StaticBST<PhysicsTriangle> triangles = new StaticBST<PhysicsTriangle>();
         private readonly List<Sphere> spheres = new List<Sphere>();
         private readonly List<Crawler> crawlers = new List<Crawler>();
-        private readonly List<BoxZone> boxeZones = new List<BoxZone>();
+        private readonly List<BoxZone> boxZones = new List<BoxZone>();
         private readonly List<Portal> portals = new List<Portal>();
         private readonly List<Bullet> bullets = new List<Bullet>();
 
@@ -37,7 +37,7 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
         public IEnumerable<IPhysicsTriangle> Triangles {
             get {
                 List<IPhysicsTriangle> list = new List<IPhysicsTriangle>();
-                this.triangles.Foreach(p => list.Add(p));
+                this.triangles.ForEach(p => list.Add(p));
                 return list;
             }
         }
@@ -64,7 +64,7 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
         /// </summary>
         public IEnumerable<IPhysicsBoxZone> Zones {
             get {
-                return this.boxeZones;
+                return this.boxZones;
             }
         }
 
@@ -187,13 +187,13 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
         }
 
         public IPhysicsSphere AddEllipsoid(Vector3 center, float radius, float mass, float bounciness,
-            float velocityMultiplyer) {
+            float velocityMultiplier) {
             Sphere e = new Sphere {
                 Center = center,
                 Radius = radius,
                 Mass = mass,
                 Bounciness = bounciness,
-                VelocityMultiplyer = velocityMultiplyer
+                VelocityMultiplier = velocityMultiplier
             };
 
             this.spheres.Add(e);
@@ -204,7 +204,7 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
             Sphere e = ellipsoid as Sphere;
             // The sphere leaves every zone it was in, so each zone fires its exit event.
             if (e != null && this.spheres.Remove(e)) {
-                foreach (BoxZone zoneTrigger in this.boxeZones) {
+                foreach (BoxZone zoneTrigger in this.boxZones) {
                     zoneTrigger.Remove(e);
                 }
 
@@ -219,13 +219,13 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
                 Bounds = bounds
             };
 
-            this.boxeZones.Add(zone);
+            this.boxZones.Add(zone);
             return zone;
         }
 
         public bool RemoveZone(IPhysicsBoxZone zone) {
             BoxZone z = zone as BoxZone;
-            return this.boxeZones.Remove(z);
+            return this.boxZones.Remove(z);
         }
 
         /// <summary>
@@ -392,11 +392,11 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
                 // from PrevCenter to Center to detect a crossing.
                 e.SavePrevCenter();
                 // Splits velocity into a part along the sphere's own up axis and a sideways part.
-                // Only the sideways part uses VelocityMultiplyer; the vertical part loses 0.2% per
+                // Only the sideways part uses VelocityMultiplier; the vertical part loses 0.2% per
                 // step.
                 Vector3 uDir = Vector3.Dot(e.Velocity, e.Rotation.Up) * e.Rotation.Up;
                 Vector3 vDir = e.Velocity - uDir;
-                e.Velocity = uDir * 0.998f + vDir * e.VelocityMultiplyer;
+                e.Velocity = uDir * 0.998f + vDir * e.VelocityMultiplier;
                 // Counts down once per Update. A ground contact resets it to 5, so IsOnGround
                 // stays true for a few steps after the last ground touch.
                 e.GroundCount--;
@@ -489,7 +489,7 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
             }
 
             foreach (Sphere t in spheres) {
-                foreach (BoxZone zoneTrigger in boxeZones) {
+                foreach (BoxZone zoneTrigger in boxZones) {
                     if (Intersects(t, zoneTrigger.Bounds)) {
                         zoneTrigger.Add(t);
                     }
@@ -824,7 +824,7 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
             // Zone membership for bullets uses strict containment of the point.
             for (int i = bullets.Count - 1; i >= 0; i--) {
                 Bullet t = bullets[i];
-                foreach (BoxZone zoneTrigger in boxeZones) {
+                foreach (BoxZone zoneTrigger in boxZones) {
                     if (zoneTrigger.Bounds.Contains(t.Position) == ContainmentType.Contains) {
                         zoneTrigger.Add(t);
                     } else {
@@ -934,7 +934,7 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
             private float radius = 1;
             private float mass;
             private float bounciness;
-            private float velocityMultiplyer;
+            private float velocityMultiplier;
             private Vector3 velocity;
             private Vector3 moveAcceleration;
             private int groundCount;
@@ -1005,12 +1005,12 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
                 }
             }
 
-            public float VelocityMultiplyer {
+            public float VelocityMultiplier {
                 get {
-                    return this.velocityMultiplyer;
+                    return this.velocityMultiplier;
                 }
                 set {
-                    this.velocityMultiplyer = value;
+                    this.velocityMultiplier = value;
                 }
             }
 
@@ -1662,7 +1662,7 @@ namespace AlriVik.SOLVEDOR.Physics.Internal {
         }
 
         internal bool IsGroundNormal(Sphere ellipsoid, ref Vector3 normal) {
-            return -Vector3.Dot(normal, ellipsoid.Rotation.Down) >= floorThreshHold;
+            return -Vector3.Dot(normal, ellipsoid.Rotation.Down) >= floorThreshold;
         }
 
         /// <summary>
