@@ -58,7 +58,7 @@ namespace AlriVik.SOLVEDOR.Tests
                         {
                             game = new GameStateManager(new InputService(() => Keyboard, () => Mouse, (x, y) => Mouse = new MouseState(x, y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released)));
                             game.Content.RootDirectory = Path.Combine(Path.GetDirectoryName(typeof(GameStateManager).Assembly.Location), "..", "..", "..", "..",
-                                "007_AlriVikSOLVEDORGameState", "bin", "Debug", "net10.0", "Content");
+                                "AlriVik.SOLVEDOR.GameState", "bin", "Debug", "net10.0", "Content");
                             game.RunOneFrame();
                             FirstScreen = Top.GetType();
                             started = true;

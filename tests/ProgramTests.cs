@@ -57,8 +57,8 @@ namespace AlriVik.SOLVEDOR.Tests
             program.Choose("Back");
 
             string settings = File.ReadAllText(Path.Combine(program.DataFolder, ".Settings.xml"));
-            Assert.Contains("<DefaultVolume>" + Sound.Instance.GetVolumn("Default") + "</DefaultVolume>", settings);
-            Assert.Contains("<MusicVolume>" + Sound.Instance.GetVolumn("Music") + "</MusicVolume>", settings);
+            Assert.Contains("<DefaultVolume>" + Sound.Instance.GetVolume("Default") + "</DefaultVolume>", settings);
+            Assert.Contains("<MusicVolume>" + Sound.Instance.GetVolume("Music") + "</MusicVolume>", settings);
         }
 
         [Fact]
